@@ -1,0 +1,12 @@
+namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.IEC61850Recognizer
+{
+    /// <summary>
+    /// The SCL file kinds, ICD, IID and CID.
+    /// </summary>
+    public enum Iec8150FileType
+    {
+        ICD,
+        IID,
+        CID
+    }
+}

@@ -1,7 +1,5 @@
 using DRAVEVIO.PCM.SCLHandlerCommon;
 using Globals;
-using Microsoft.IEC61850.MMS;
-using Microsoft.IEC61850.Server;
 
 namespace IEC61850
 {

@@ -255,7 +255,7 @@ namespace IEC61850
         /// Both boxes gain one line per formula. Line i of the raw box always matches line i of the
         /// readable box, and edit and remove depend on this.
         /// </summary>
-        private void AppendFormulaLine(string formula)
+        public void AppendFormulaLine(string formula)
         {
             string natural = parserFWToNatural.parserFwToNatural(formula);
             // The first formula has no leading line break, so line indexes start at 0.

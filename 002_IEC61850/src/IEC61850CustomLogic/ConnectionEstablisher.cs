@@ -1,10 +1,6 @@
 using DRAVEVIO.PCM.WinFormsUI;
 using Globals;
-using IdentityManagement;
 using IEC61850_CustomLogic.Properties;
-using Microsoft.IEC61850.GOOSE;
-using Microsoft.IEC61850.MMS;
-using Microsoft.IEC61850.Server;
 
 namespace IEC61850CustomLogic
 {

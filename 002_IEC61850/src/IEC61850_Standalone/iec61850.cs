@@ -447,6 +447,7 @@ namespace IEC61850_Standalone
             InitializeComponent();
 
             iec61850viewer1.ParentXTraForm = this;
+            InitMenuAndToolStrip();
             // First argument is the file, second the device IP; passing an IP marks the run as
             // started by the host suite.
             iec61850viewer1.Filename = (args.Count() > 0 ? args[0] : "");
@@ -468,6 +469,8 @@ namespace IEC61850_Standalone
 
         private void iec61850_Shown(object sender, EventArgs e)
         {
+            if (_args != null && _args.Length > 0)
+                iec61850viewer1.openFileParse();
         }
 
         private void ResizeForm()

@@ -90,6 +90,7 @@ namespace TFTPClient
 			remoteEP.Port = ((IPEndPoint)localEP).Port; //Get new remote port. Server binds a new port to you for file transfer
 
 			OpCodes op;
+			ErrorPacket transferError = null;
 			do //loop and get all packets
 			{
 				op = _packetReader.ReadOpCode(recvData);
@@ -125,7 +126,7 @@ namespace TFTPClient
 				}
 				else if (op == OpCodes.ERROR)
 				{
-					_packetReader.ReadError(recvData);
+					transferError = _packetReader.ReadError(recvData);
 					break;
 				}
 
@@ -141,7 +142,7 @@ namespace TFTPClient
 			BWriter.Close();
 			UDPSock.Close();
 
-			return true;
+			return transferError == null;
 		}
 
 		public async Task<bool> GetAsync(string LocalFile, string RemoteFile, IPAddress localAddress, IPAddress remoteAddress,
@@ -152,6 +153,7 @@ namespace TFTPClient
 			BinaryWriter BWriter = new BinaryWriter(File.Open(LocalFile, FileMode.Create));
 
 			Socket UDPSock = null;
+			ErrorPacket transferError = null;
 			try
 			{
 				IPEndPoint remoteEP = new IPEndPoint(remoteAddress, 69);
@@ -201,7 +203,7 @@ namespace TFTPClient
 					}
 					else if (op == OpCodes.ERROR)
 					{
-						_packetReader.ReadError(recvData);
+						transferError = _packetReader.ReadError(recvData);
 						break;
 
 					}
@@ -224,7 +226,7 @@ namespace TFTPClient
 				UDPSock.Close();
 			}
 
-			return true;
+			return transferError == null;
 		}
 
 		/// <summary>

@@ -18,7 +18,6 @@ using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.IEDUM;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using DRAVEVIO.PCM.SCLHandlerCommon;
-using DotNetMagic;
 using Microsoft.Win32;
 using System;
 using System.ComponentModel;

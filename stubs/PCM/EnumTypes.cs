@@ -5,10 +5,14 @@ namespace DRAVEVIO.PCM.Data.EnumTypes
     public enum DataStructureObjectType
     {
         PCMStructure = 1,
+        PCMStructure_Communication_Protocol_H = 2,
         IED = 100,
         ModuleResourceIED = 101,
-        CdsIedObject = 200,
-        EMax = CdsIedObject,
+        DeviceFunction = 406,
+        // The device object: the plug-in's own type, the CDS IED object and the IED device
+        // definition are one.
+        CdsIedObject = 500,
+        EMax2_IED = CdsIedObject,
     }
 
     public enum DataStructureType

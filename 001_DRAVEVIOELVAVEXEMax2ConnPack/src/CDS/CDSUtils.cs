@@ -106,7 +106,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.CDS
         /// <summary>
         /// Creates the housings, hardware modules and the initial application of the IED and stores the CDS.
         /// </summary>
-        public static void InitIED(IPCMNavigatorStructureObject iedNso)
+        public static void InitIED(this IPCMNavigatorStructureObject iedNso)
         {
             var ied = PCMUtils.GetIED(iedNso);
             var typeData = ied.GetTypeDescriptor().TypeData;

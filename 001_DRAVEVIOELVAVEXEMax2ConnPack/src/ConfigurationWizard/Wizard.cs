@@ -11,12 +11,10 @@ using System.Windows;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMConfigurationWizard;
-using CwG = Crownwood.DotNetMagic.Common;
 using CwF = Crownwood.DotNetMagic.Forms;
 using SCLHandlerCommon = DRAVEVIO.PCM.SCLHandlerCommon;
 using DRAVEVIO.PCM.Communication;
 using DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities;
-using DRAVEVIO.ELVAVEX.EMax2ConnPack.FileHandlers;
 using DRAVEVIO.ELVAVEX.EMax2ConnPack.Forms;
 
 namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
@@ -304,7 +302,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
         {
             // The mode is read on every entry into a communication page, so changing the radio
             // button and going back republishes the new choice.
-            var mode = _modeOffline.Checked ? ModeConfig.Offline : ModeConfig.Online;
+            var mode = _modeOffline.Checked ? ModeConfig.Offline : ModeConfig.OldConfig;
             ModeConfigured(this, new ModeConfiguredEventArgs(mode));
 
             _pcmWizardControl.ShowFinishButton = Status.No;

@@ -1199,7 +1199,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
         #region Various PCM related methods
         #region IEC61850 Versions
 
-        public static IEC61850Version GetIEC61850Version(IPCMNavigatorStructureObject iedNso)
+        public static IEC61850Version GetIEC61850Version(this IPCMNavigatorStructureObject iedNso)
         {
             _checkNsoArgument(iedNso);
             var rootNso = iedNso.GetRoot();

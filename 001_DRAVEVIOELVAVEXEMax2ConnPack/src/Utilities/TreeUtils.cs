@@ -10,7 +10,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
         /// Lazy walk from the item up through getParent, yielding the item first and stopping at
         /// the first null parent.
         /// </summary>
-        public static IEnumerable<T> AncestorsAndSelf<T>(T treeItem, Func<T, T> getParent) where T : class
+        public static IEnumerable<T> AncestorsAndSelf<T>(this T treeItem, Func<T, T> getParent) where T : class
         {
             Utils.ThrowIfNull(treeItem, nameof(treeItem));
 
@@ -27,7 +27,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
         /// <summary>
         /// Same walk without the starting item; a root yields nothing.
         /// </summary>
-        public static IEnumerable<T> Ancestors<T>(T treeItem, Func<T, T> getParent) where T : class
+        public static IEnumerable<T> Ancestors<T>(this T treeItem, Func<T, T> getParent) where T : class
         {
             return AncestorsAndSelf(treeItem, getParent).Skip(1);
         }
@@ -36,7 +36,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
         /// Depth-first pre-order walk using an explicit stack, so deep trees do not grow the call
         /// stack.
         /// </summary>
-        public static IEnumerable<T> DescendantsAndSelf<T>(T treeItem, Func<T, IEnumerable<T>> getChildNodes) where T : class
+        public static IEnumerable<T> DescendantsAndSelf<T>(this T treeItem, Func<T, IEnumerable<T>> getChildNodes) where T : class
         {
             Utils.ThrowIfNull(treeItem, nameof(treeItem));
             var nodes = new Stack<T>(Utils.Yield(treeItem));
@@ -63,7 +63,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
         /// <summary>
         /// Same walk without the starting item.
         /// </summary>
-        public static IEnumerable<T> Descendants<T>(T treeItem, Func<T, IEnumerable<T>> getChildNodes) where T : class
+        public static IEnumerable<T> Descendants<T>(this T treeItem, Func<T, IEnumerable<T>> getChildNodes) where T : class
         {
             return DescendantsAndSelf(treeItem, getChildNodes).Skip(1);
         }

@@ -375,7 +375,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
 
         #region Exceptions by conditions
 
-        public static void ThrowIfNull<T>(T obj) where T : class
+        public static void ThrowIfNull<T>(this T obj) where T : class
         {
             if (obj == null)
             {
@@ -383,7 +383,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
             }
         }
 
-        public static void ThrowIfNull<T>(T obj, string name) where T : class
+        public static void ThrowIfNull<T>(this T obj, string name) where T : class
         {
             if (obj == null)
             {

@@ -98,6 +98,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
 
         public EMax2ConnPack()
         {
+            _prog_tool.Add(new PCMVerb_v2(Resources.WriteWithCustomLogic, WriteWithCustomLogic_Click));
+            _prog_tool.Add(new PCMVerb_v2(Resources.WriteWithoutCustomLogic, WriteWithoutCustomLogic_Click));
         }
 
         ~EMax2ConnPack()

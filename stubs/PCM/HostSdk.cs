@@ -37,7 +37,21 @@ namespace DRAVEVIO.PCM.PCMInterfaces
         public const DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType IED_DEVICE_DEF = DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType.CdsIedObject;
     }
 
-    public interface IPCMObjectType_v3 : IPCMObjectType { }
+    /// <summary>A device type the host can place in its structures.</summary>
+    public interface IPCMObjectType_v3 : IPCMObjectType
+    {
+        string Caption { get; }
+        string Description { get; }
+        string Group { get; }
+        Image Icon { get; }
+        string[] ObjectTools { get; }
+        bool Visible { get; }
+        string[] GetAcceptedParentsByName(DRAVEVIO.PCM.Data.EnumTypes.DataStructureType dst);
+        DRAVEVIO.PCM.Data.EnumTypes.DataStructureObjectType[] GetAcceptedParentsByType(DRAVEVIO.PCM.Data.EnumTypes.DataStructureType dst);
+        string[] GetObjectTools(IPCMNavigatorStructureObject nso);
+        PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso);
+        void Initialize(IPCMKernel kernel);
+    }
 
     public interface IPCMDocumentViewer
     {
@@ -181,7 +195,10 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Connectivity
         void WriteIEDSCL(IPCMNavigatorStructureObject nso, System.IO.FileInfo sclFile);
     }
 
-    public interface ISCLCapabilityTypeData { }
+    public interface ISCLCapabilityTypeData
+    {
+        List<string> GetSupportedSCLEditions(IPCMNavigatorStructureObject iedNso);
+    }
 
     public interface ISCLDispatcherBrokerWithIEDNso
     {

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Reflection;
+using DRAVEVIO.PCM.Data.EnumTypes;
+using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.SCLHandlerCommon;
+using IEC61850_Standalone;
+using Microsoft.Win32;
+
+namespace HostExample
+{
+    /// <summary>
+    /// The host's part, as the PCM host does it: installs the registry values, loads the plug-in
+    /// from its package, builds a project with a subnetwork and one device of the plug-in's type.
+    /// </summary>
+    public class Host
+    {
+        public const string LogicToolKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\DRAVEVIO\Products\IEC61850";
+        private const string ConnPackKey = @"SOFTWARE\DRAVEVIO\Products\SA Connectivity Packages\EMax2";
+
+        public PCMKernel Kernel { get; } = new PCMKernel();
+        public PCMNavigatorStructure Product { get; }
+        public PCMNavigatorStructureObject Root { get; }
+        public PCMNavigatorStructureObject Subnetwork { get; }
+        public IPCMObjectType_v3 ObjectType { get; }
+        public PCMNavigatorStructureObject Device { get; private set; }
+
+        public static string PackageFolder
+        {
+            get { return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_DRAVEVIOELVAVEXEMax2ConnPack/pack/bin")); }
+        }
+
+        /// <summary>What the installer writes: the logic tool's path, the package's folder and its manuals.</summary>
+        public static void Install(string logicTool)
+        {
+            Registry.SetValue(LogicToolKey, "Path", logicTool);
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Path.Combine(ConnPackKey, "1.0")))
+            {
+                key.SetValue("Path", PackageFolder);
+                key.SetValue("ManualLocation", Path.GetFullPath(Path.Combine(PackageFolder, "../Manuals")) + Path.DirectorySeparatorChar);
+            }
+        }
+
+        public Host(string dataLocation)
+        {
+            Kernel.PCMDataLocation = dataLocation;
+            Kernel.AddServiceTool("SCLHandler", new PCMSCLHandler());
+            Kernel.AddServiceTool("UMS", new PCMUserManagement());
+            Product = (PCMNavigatorStructure)Kernel.Navigator.GetStructure(DataStructureType.Product);
+            Root = Product.Add(Kernel, null, "Project", new PCMHostObjectType("Project", DataStructureObjectType.PCMStructure));
+            SetProperty(Root, "SclVersion", "2007B");
+            Subnetwork = Product.Add(Kernel, Root, "IEC61850 Subnetwork", new PCMHostObjectType("IEC61850 Subnetwork", DataStructureObjectType.PCMStructure_Communication_Protocol_H));
+
+            Assembly plugIn = Assembly.LoadFrom(Path.Combine(PackageFolder, "DRAVEVIO.ELVAVEX.EMax2ConnPack.dll"));
+            ObjectType = (IPCMObjectType_v3)Activator.CreateInstance(plugIn.GetType("DRAVEVIO.ELVAVEX.EMax2ConnPack.EMax2ConnPack"));
+            ObjectType.Initialize(Kernel);
+        }
+
+        /// <summary>A device of the plug-in's type under the subnetwork, with its address and key.</summary>
+        public PCMNavigatorStructureObject AddDevice(string ip, string technicalKey)
+        {
+            Device = Product.Add(Kernel, Subnetwork, technicalKey, ObjectType);
+            SetProperty(Device, "IP", ip);
+            SetProperty(Device, "SCLTechnicalKey", technicalKey);
+            return Device;
+        }
+
+        /// <summary>What the host's SCL import does with a file chosen for the device.</summary>
+        public void Import(string sclFile)
+        {
+            ((IPCMSCLHandler_v11)Kernel.GetServiceTool("SCLHandler")).ImportSCL(Device, sclFile, null);
+        }
+
+        /// <summary>The Custom Logic program opened by the host as a tool on the device.</summary>
+        public iec61850 OpenTool()
+        {
+            iec61850 tool = new iec61850();
+            tool.Initialize(Device);
+            return tool;
+        }
+
+        public static void SetProperty(IPCMNavigatorStructureObject nso, string name, string value)
+        {
+            if (!nso.Dso.HasProperty(name))
+                nso.Dso.CreatePropertySpec(new PropertySpec(name, typeof(string), "General", null), "General");
+            nso.Dso.SetPropertyValue(name, value);
+        }
+    }
+}

@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Reflection;
 using DRAVEVIO.PCM.Data.EnumTypes;
+using System.Linq;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.SCLHandlerCommon;
 using IEC61850_Standalone;
 using Microsoft.Win32;
@@ -19,6 +22,7 @@ namespace HostExample
         private const string ConnPackKey = @"SOFTWARE\DRAVEVIO\Products\SA Connectivity Packages\EMax2";
 
         public PCMKernel Kernel { get; } = new PCMKernel();
+        public PCMConfigurationDataServer Cds { get; } = new PCMConfigurationDataServer();
         public PCMNavigatorStructure Product { get; }
         public PCMNavigatorStructureObject Root { get; }
         public PCMNavigatorStructureObject Subnetwork { get; }
@@ -46,6 +50,7 @@ namespace HostExample
             Kernel.PCMDataLocation = dataLocation;
             Kernel.AddServiceTool("SCLHandler", new PCMSCLHandler());
             Kernel.AddServiceTool("UMS", new PCMUserManagement());
+            Kernel.AddServiceTool("ConfigurationDataServer", Cds);
             Product = (PCMNavigatorStructure)Kernel.Navigator.GetStructure(DataStructureType.Product);
             Root = Product.Add(Kernel, null, "Project", new PCMHostObjectType("Project", DataStructureObjectType.PCMStructure));
             SetProperty(Root, "SclVersion", "2007B");
@@ -63,6 +68,21 @@ namespace HostExample
             SetProperty(Device, "IP", ip);
             SetProperty(Device, "SCLTechnicalKey", technicalKey);
             return Device;
+        }
+
+        /// <summary>
+        /// A function object under the device, with its function block in the device's IED (the
+        /// IED gets an application, task and program unit first if it has none).
+        /// </summary>
+        public PCMNavigatorStructureObject AddFunction(string name)
+        {
+            PCMNavigatorStructureObject function = Product.Add(Kernel, Device, name, new PCMHostObjectType("Function", DataStructureObjectType.DeviceFunction));
+            IIED ied = Cds.GetRootIEDObject(Device);
+            IApplication application = ied.Applications.FirstOrDefault() ?? ied.CreateApplication(Guid.NewGuid());
+            ITask task = application.Tasks.FirstOrDefault() ?? application.CreateTask("Task");
+            IProgramOrganizationalUnit pou = task.POUs.FirstOrDefault() ?? task.CreatePOU("POU");
+            ((CDSProgramOrganizationalUnit)pou).AddFunctionBlock(name, function.GuidValue);
+            return function;
         }
 
         /// <summary>What the host's SCL import does with a file chosen for the device.</summary>

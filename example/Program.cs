@@ -6,13 +6,15 @@ using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
+using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
+using DRAVEVIO.PCM.PCMInterfaces.Tools.PST;
 using IEC61850_Standalone;
 
 namespace HostExample
 {
     /// <summary>
-    /// usage: HostExample.exe [import FILE] type | write-logic | write-plain | read-scl | write-scl FILE | tool
+    /// usage: HostExample.exe [import FILE] type | write-logic | write-plain | read-scl | write-scl FILE | tool | params
     /// The device is "E1" at 127.0.0.1, where the module's stand-in answers.
     /// </summary>
     static class Program
@@ -47,6 +49,9 @@ namespace HostExample
                 case "write-scl":
                     ((ISCLDispatcherBrokerWithIEDNso)type).GetDispatcher(device).WriteIEDSCL(device, new FileInfo(args[next + 1]));
                     break;
+                case "params":
+                    PrintParameters(host);
+                    break;
                 case "tool":
                     Application.Run(host.OpenTool());
                     break;
@@ -55,6 +60,47 @@ namespace HostExample
                     return 1;
             }
             return 0;
+        }
+
+        /// <summary>
+        /// For function objects FB1, Appl FB1 and Appl FB2: their parameters, their menu, and a
+        /// read job and a write job through the parameter dispatcher.
+        /// </summary>
+        private static void PrintParameters(Host host)
+        {
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Threading.SynchronizationContext());
+            IPCMParameterTypeDataBroker_v2 parameters = (IPCMParameterTypeDataBroker_v2)host.ObjectType;
+            Console.WriteLine("device " + host.Device.Caption + ": " + parameters.GetParameters(host.Device).Length + " parameters, menu " + (parameters.GetMenu(host.Device) == null ? "none" : "some"));
+            foreach (string name in new[] { "FB1", "Appl FB1", "Appl FB2" })
+            {
+                IPCMNavigatorStructureObject function = host.AddFunction(name);
+                IParameterTypeData[] definitions = parameters.GetParameters(function);
+                Console.WriteLine(name + ":");
+                foreach (IParameterTypeData definition in definitions)
+                    Console.WriteLine("  parameter " + definition.NativeName + " (" + definition.Caption + ")");
+                PrintMenu(parameters.GetMenu(function), "  ");
+
+                IPCMParameterDispatcher dispatcher = ((IPCMParameterDispatcherBrokerWithIedNso)host.ObjectType).GetParameterDispatcher(host.Device);
+                System.Threading.ManualResetEvent ready = new System.Threading.ManualResetEvent(false);
+                dispatcher.ParameterJobStatusEvent += (d, description, index, count) => Console.WriteLine("  job " + (index + 1) + "/" + count + ": " + definitions[index].NativeName + " = " + description.Value);
+                dispatcher.ParameterJobReadyEvent += (d, cancelled) => { Console.WriteLine("  job ready" + (cancelled ? " (stopped)" : "")); ready.Set(); };
+                PCMParameterDescription[] values = definitions.Select(d => new PCMParameterDescription()).ToArray();
+                IEditedParameter[] edited = definitions.Select(d => (IEditedParameter)new PCMEditedParameter(d)).ToArray();
+                dispatcher.BeginSession(host.Device);
+                dispatcher.StartParameterReadJob(values, new ParameterJobControl(), edited);
+                ready.WaitOne();
+                ready.Reset();
+                dispatcher.StartParameterWriteJob(values, new ParameterJobControl(), edited);
+                ready.WaitOne();
+                dispatcher.EndSession();
+            }
+        }
+
+        private static void PrintMenu(IParameterMenu menu, string indent)
+        {
+            Console.WriteLine(indent + "menu " + menu.Caption + (menu.LinkedParameter == null ? "" : " -> " + menu.LinkedParameter));
+            foreach (IParameterMenu child in menu.Menus)
+                PrintMenu(child, indent + "  ");
         }
 
         private static void PrintType(IPCMObjectType_v3 type, IPCMNavigatorStructureObject device)

@@ -415,11 +415,16 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer
 
     public interface IParameterMenu : IParameter
     {
+        string Name { get; }
+        string Caption { get; }
         string LinkedParameter { get; }
+        IParameterMenu[] Menus { get; }
     }
 
     public interface IParameterTypeData : IParameter
     {
+        string Caption { get; }
+        string NativeName { get; }
         string Format { get; }
     }
 
@@ -443,7 +448,18 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer
 namespace DRAVEVIO.PCM.PCMInterfaces.Tools.PST
 {
     public enum IPCMParameterDispatcherInterfaceVersion { V0400_11 }
-    public interface IPCMParameterDispatcher { }
+    /// <summary>Reads and writes a device's parameters in sessions, reporting through its events.</summary>
+    public interface IPCMParameterDispatcher
+    {
+        event ParameterJobReadyEventHandler ParameterJobReadyEvent;
+        event ParameterJobStatusEventHandler ParameterJobStatusEvent;
+        void BeginSession(IPCMNavigatorStructureObject iedNso);
+        void StartParameterReadJob(PCMParameterDescription[] descriptions, ParameterJobControl jobControl, IEditedParameter[] parameters);
+        void StartParameterWriteJob(PCMParameterDescription[] descriptions, ParameterJobControl jobControl, IEditedParameter[] parameters);
+        void StopParameterJob();
+        void EndSession();
+    }
+
     public interface IPCMParameterDispatcher_v14 : IPCMParameterDispatcher { }
 
     public interface IEditedParameter
@@ -451,19 +467,36 @@ namespace DRAVEVIO.PCM.PCMInterfaces.Tools.PST
         IParameterTypeData TypeData { get; }
     }
 
+    /// <summary>The host's edited parameter: the parameter's type data as the host holds it.</summary>
+    public class PCMEditedParameter : IEditedParameter
+    {
+        public PCMEditedParameter(IParameterTypeData typeData)
+        {
+            TypeData = typeData;
+        }
+
+        public IParameterTypeData TypeData { get; private set; }
+    }
+
     public interface IPCMParameterDispatcherBrokerWithIedNso
     {
         IPCMParameterDispatcher GetParameterDispatcher(IPCMNavigatorStructureObject iedNso);
     }
 
+    /// <summary>One parameter of a read or write job: the value read, or the value to write.</summary>
     public class PCMParameterDescription
     {
         public object Value { get; set; }
     }
 
     public class ParameterJobControl { }
-    public delegate void ParameterJobReadyEventHandler(object sender, EventArgs e);
-    public delegate void ParameterJobStatusEventHandler(object sender, object job, object parameter, EventArgs e);
+
+    /// <summary>The job is over: every parameter done, or stopped when cancelled is true.</summary>
+    public delegate void ParameterJobReadyEventHandler(IPCMParameterDispatcher dispatcher, bool cancelled);
+
+    /// <summary>One parameter of the job is done: its description, its index and the job's size.</summary>
+    public delegate void ParameterJobStatusEventHandler(IPCMParameterDispatcher dispatcher, PCMParameterDescription description, int index, int count);
+
     public delegate void SettingGroupSelectionEventHandler();
 }
 

@@ -116,8 +116,34 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.PST
             }
         }
 
+        /// <summary>
+        /// The module is not connected: a read takes each value from the parameter's type data, a
+        /// write keeps the value given. The job runs in the background and reports each parameter
+        /// and its end on the captured context; a cancelled session ends it early.
+        /// </summary>
         private void _startParamTransferOffline(PCMParameterDescription[] descriptions, IList<IEditedParameter> parameters, PCMSynchronizationContext uiContext, bool isWrite)
         {
+            var token = _getCancellationToken();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                for (int i = 0; i < descriptions.Length; i++)
+                {
+                    if (token.IsCancellationRequested)
+                    {
+                        uiContext.Send(() => ParameterJobReadyEvent(this, true));
+                        return;
+                    }
+                    var description = descriptions[i];
+                    if (!isWrite)
+                    {
+                        description.Value = ((PSTTypeData)parameters[i].TypeData).GetRandomParamValue();
+                    }
+                    PCMUtils.LogInfo(_iedNso, "{0} {1} = {2}", isWrite ? "Write" : "Read", parameters[i].TypeData.NativeName, _formatValue(description, parameters[i]));
+                    int index = i;
+                    uiContext.Send(() => ParameterJobStatusEvent(this, description, index, descriptions.Length));
+                }
+                uiContext.Send(() => ParameterJobReadyEvent(this, false));
+            });
         }
 
         private static string _formatValue(PCMParameterDescription param, IEditedParameter pstParam)

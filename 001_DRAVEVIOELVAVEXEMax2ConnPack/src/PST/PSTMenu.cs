@@ -171,7 +171,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.PST
 
             paramMenus.AddRange(_makeParamMenuSelectTimeout(iedNso, "LD0.AFB1CSWI1.Pos.sboTimeout"));
             paramMenus.AddRange(_makeParamMenuAdaptivePulse(iedNso, "LD0.AFB1CSWI1.AutoPls.setVal"));
-            paramMenus.AddRange(_makeParamMenuENA_OPEN(iedNso, "LD0.SAB1CILO1.EnaOpn.stVal"));
+            paramMenus.AddRange(_makeParamMenuENA_OPEN(iedNso, "LD0.AFB1CILO1.EnaOpn.stVal"));
 
             functionGroupMenu.Menus = paramMenus.ToArray();
 

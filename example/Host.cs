@@ -53,7 +53,6 @@ namespace HostExample
             Kernel.AddServiceTool("ConfigurationDataServer", Cds);
             Product = (PCMNavigatorStructure)Kernel.Navigator.GetStructure(DataStructureType.Product);
             Root = Product.Add(Kernel, null, "Project", new PCMHostObjectType("Project", DataStructureObjectType.PCMStructure));
-            SetProperty(Root, "SclVersion", "2007B");
             Subnetwork = Product.Add(Kernel, Root, "IEC61850 Subnetwork", new PCMHostObjectType("IEC61850 Subnetwork", DataStructureObjectType.PCMStructure_Communication_Protocol_H));
 
             Assembly plugIn = Assembly.LoadFrom(Path.Combine(PackageFolder, "DRAVEVIO.ELVAVEX.EMax2ConnPack.dll"));
@@ -61,12 +60,29 @@ namespace HostExample
             ObjectType.Initialize(Kernel);
         }
 
-        /// <summary>A device of the plug-in's type under the subnetwork, with its address and key.</summary>
+        /// <summary>A configured device of the plug-in's type under the subnetwork, with its address and key, in an Edition 2 project.</summary>
         public PCMNavigatorStructureObject AddDevice(string ip, string technicalKey)
         {
+            SetProperty(Root, "SclVersion", "2007B");
             Device = Product.Add(Kernel, Subnetwork, technicalKey, ObjectType);
             SetProperty(Device, "IP", ip);
             SetProperty(Device, "SCLTechnicalKey", technicalKey);
+            return Device;
+        }
+
+        /// <summary>
+        /// What the host does when the user creates a device: the new object under the
+        /// subnetwork, then the object type's create hook, whose wizard the message loop runs.
+        /// </summary>
+        public PCMNavigatorStructureObject CreateDevice(string caption)
+        {
+            Device = Product.Add(Kernel, Subnetwork, caption, ObjectType);
+            ((IPCMStructureHooks)ObjectType).ObjectCreate(Subnetwork, Device, HookPhase.After);
+            for (int i = 0; i < 10; i++)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
             return Device;
         }
 

@@ -4,7 +4,10 @@ using System.Linq;
 using System.Windows.Forms;
 using DRAVEVIO.PCM.Data.EnumTypes;
 using DRAVEVIO.PCM.PCMInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces;
+using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.InstanceData;
 using DRAVEVIO.PCM.PCMInterfaces.Communication;
+using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity;
 using DRAVEVIO.PCM.PCMInterfaces.Data.ParameterDataServer;
 using DRAVEVIO.PCM.PCMInterfaces.Tools.CRW;
@@ -15,6 +18,7 @@ namespace HostExample
 {
     /// <summary>
     /// usage: HostExample.exe [import FILE] type | write-logic | write-plain | read-scl | write-scl FILE | tool | params
+    ///        HostExample.exe create
     /// The device is "E1" at 127.0.0.1, where the module's stand-in answers.
     /// </summary>
     static class Program
@@ -24,6 +28,11 @@ namespace HostExample
         {
             Host.Install(typeof(iec61850).Assembly.Location);
             Host host = new Host(Path.Combine(Path.GetTempPath(), "pcmdata") + Path.DirectorySeparatorChar);
+            if (args.Length > 0 && args[0] == "create")
+            {
+                Create(host);
+                return 0;
+            }
             IPCMNavigatorStructureObject device = host.AddDevice("127.0.0.1", "E1");
             int next = 0;
             if (args.Length > 1 && args[0] == "import")
@@ -94,6 +103,31 @@ namespace HostExample
                 ready.WaitOne();
                 dispatcher.EndSession();
             }
+        }
+
+        /// <summary>A new device through the wizard, then what it holds; nothing when the wizard was cancelled.</summary>
+        private static void Create(Host host)
+        {
+            IPCMNavigatorStructureObject device = host.CreateDevice("IED1");
+            if (device.IsDisposed)
+            {
+                Console.WriteLine("cancelled: the device is gone from the tree");
+                return;
+            }
+            foreach (string name in ((PCMDataStructureObject)device.Dso).PropertyNames)
+            {
+                object value = device.Dso.GetPropertyValue(name);
+                Console.WriteLine(name + ": " + (value is byte[] ? System.Text.Encoding.UTF8.GetString((byte[])value) : value));
+            }
+            Console.WriteLine("SclVersion: " + host.Root.Dso.GetPropertyValue("SclVersion"));
+            IIED ied = host.Cds.GetRootIEDObject(device);
+            foreach (CDSObject item in ((CDSObject)ied).AllObjects())
+                Console.WriteLine("CDS " + item.GetType().Name + ": " + item.Name);
+            IPCMCDSTypeData typeData = ied.GetTypeDescriptor().TypeData;
+            Console.WriteLine("device types: " + string.Join(", ", typeData.DeviceTypeEnums.Enums.Select(e => e.Value)));
+            Console.WriteLine("housing types: " + string.Join(", ", typeData.HousingTypeEnums.Enums.Select(e => e.Value)));
+            Console.WriteLine("connection types: " + string.Join(", ", typeData.ConnectionTypeEnums.Enums.Select(e => e.Value)));
+            Console.WriteLine("function block types: " + typeData.FunctionBlockTypes.Count);
         }
 
         private static void PrintMenu(IParameterMenu menu, string indent)

@@ -26,32 +26,44 @@ namespace Crownwood.DotNetMagic.Controls
         public Color SelectBackColor { get; set; }
         public Color SelectTextBackColor { get; set; }
         public Color SelectTextColor { get; set; }
+
+        internal void RaiseEnter() { OnEnter(System.EventArgs.Empty); }
+
+        internal void RaiseLeave() { OnLeave(System.EventArgs.Empty); }
     }
 
     public class WizardControl : Panel
     {
         private int _selectedIndex = -1;
 
-        public Panel HeaderPanel { get; } = new Panel();
-        public Panel TrailerPanel { get; } = new Panel();
+        public Panel HeaderPanel { get; } = new Panel { Dock = DockStyle.Top, Height = 60 };
+        public Panel TrailerPanel { get; } = new Panel { Dock = DockStyle.Bottom, Height = 48 };
         public Image Picture { get; set; }
         public List<WizardPage> WizardPages { get; } = new List<WizardPage>();
 
-        /// <summary>Shows the page at the index in the control, in place of the one shown.</summary>
+        /// <summary>
+        /// Shows the page at the index in place of the one shown: the page left raises Leave, the
+        /// page shown raises Enter.
+        /// </summary>
         public int SelectedIndex
         {
             get { return _selectedIndex; }
             set
             {
+                WizardPage left = _selectedIndex >= 0 && _selectedIndex < WizardPages.Count ? WizardPages[_selectedIndex] : null;
+                if (left != null)
+                    left.RaiseLeave();
                 _selectedIndex = value;
                 Controls.Clear();
+                Controls.Add(HeaderPanel);
+                Controls.Add(TrailerPanel);
                 if (value >= 0 && value < WizardPages.Count)
                 {
                     WizardPages[value].Dock = DockStyle.Fill;
                     Controls.Add(WizardPages[value]);
+                    WizardPages[value].BringToFront();
+                    WizardPages[value].RaiseEnter();
                 }
-                Controls.Add(HeaderPanel);
-                Controls.Add(TrailerPanel);
             }
         }
     }

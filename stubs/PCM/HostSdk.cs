@@ -24,9 +24,6 @@ namespace DRAVEVIO.PCM.Communication.ICommunicationManager
     public enum ParameterAccessType { Parameter }
 }
 
-namespace DRAVEVIO.PCM.Utility.Exceptions { public class PCMException : Exception { } }
-namespace DRAVEVIO.PCM.Utility.Logging { public enum LogLevel { Info } }
-namespace DRAVEVIO.PCM.Utility.VersionInfo { public class ProductVersionInfo { } }
 
 namespace DRAVEVIO.PCM.PCMInterfaces
 {
@@ -131,9 +128,7 @@ namespace DRAVEVIO.PCM.PCMInterfaces
     }
 }
 
-namespace DRAVEVIO.PCM.PCMInterfaces.UIInterfaces { public interface IPCMUIService { } }
 namespace DRAVEVIO.PCM.PCMInterfaces.SCLDataServerInterfaces { public interface IPCMSCLDataServer_v4 { } }
-namespace DRAVEVIO.PCM.PCMInterfaces.Tools { public interface IPCMToolService { } }
 
 namespace DRAVEVIO.PCM.PCMInterfaces.Communication
 {

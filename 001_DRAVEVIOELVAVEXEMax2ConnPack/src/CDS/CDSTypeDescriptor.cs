@@ -2,7 +2,6 @@ using DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities;
 using DRAVEVIO.PCM.PCMInterfaces.CDSInterfaces.TypeData;
 using DRAVEVIO.PCM.PCMInterfaces.Connectivity.CDS;
 using System;
-using DRAVEVIO.PCM.PCMInterfaces.UIInterfaces;
 
 namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.CDS
 {

@@ -19,7 +19,7 @@ public class HostTests
 {
     private static readonly string ModuleFolder = Environment.GetEnvironmentVariable("MODULE_DIR") ?? "/tmp/module";
 
-    private static Host Start(string logicTool = null)
+    internal static Host Start(string logicTool = null)
     {
         Host.Install(logicTool ?? typeof(iec61850).Assembly.Location);
         Host host = new Host(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar);

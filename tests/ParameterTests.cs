@@ -10,14 +10,6 @@ using Xunit;
 /// <summary>P5: parameters and menus of function objects, and read and write jobs, as the host asks for them.</summary>
 public class ParameterTests
 {
-    private static Host Start()
-    {
-        Host.Install(typeof(IEC61850_Standalone.iec61850).Assembly.Location);
-        Host host = new Host(System.IO.Path.GetTempPath());
-        host.AddDevice("127.0.0.1", "E1");
-        return host;
-    }
-
     private static IEnumerable<IParameterMenu> Leaves(IParameterMenu menu)
     {
         return menu.Menus.Length == 0 ? new[] { menu } : menu.Menus.SelectMany(Leaves);
@@ -26,7 +18,7 @@ public class ParameterTests
     [Fact]
     public void P5_EachMenuLeafNamesADefinedParameter_OtherObjectsGetNone()
     {
-        Host host = Start();
+        Host host = HostTests.Start();
         IPCMParameterTypeDataBroker_v2 broker = (IPCMParameterTypeDataBroker_v2)host.ObjectType;
         Assert.Empty(broker.GetParameters(host.Device));
         Assert.Null(broker.GetMenu(host.Device));
@@ -65,7 +57,7 @@ public class ParameterTests
     public void P5_ReadAndWriteJobsReportEachParameter_AStoppedSessionEndsTheJob()
     {
         SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-        Host host = Start();
+        Host host = HostTests.Start();
         IPCMNavigatorStructureObject function = host.AddFunction("Appl FB1");
         IParameterTypeData[] definitions = ((IPCMParameterTypeDataBroker_v2)host.ObjectType).GetParameters(function);
         IPCMParameterDispatcher dispatcher = ((IPCMParameterDispatcherBrokerWithIedNso)host.ObjectType).GetParameterDispatcher(host.Device);

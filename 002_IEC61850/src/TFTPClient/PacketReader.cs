@@ -7,30 +7,24 @@ namespace TFTPClient
 	/// </summary>
 	public class PacketReader
 	{
-		/// <summary>
-		/// The tsize the server gave in its last OACK, -1 when it gave none.
-		/// </summary>
-		public long TransferSize { get; private set; } = -1;
-
 		public OpCodes ReadOpCode(byte[] packet)
 		{
 			return (OpCodes)(packet[0] * 256 + packet[1]);
 		}
 
 		/// <summary>
-		/// Looks for the tsize option among the name/value pairs of an OACK.
+		/// The tsize option among the name/value pairs of an OACK, -1 when the server gave none.
 		/// </summary>
 		public long ReadTransferSize(byte[] packet)
 		{
-			TransferSize = -1;
 			string[] parts = ReadText(packet, 2).Split('\0');
 			for (int i = 0; i + 1 < parts.Length; i += 2)
 			{
 				long size;
 				if (parts[i].ToLower() == "tsize" && long.TryParse(parts[i + 1], out size))
-					TransferSize = size;
+					return size;
 			}
-			return TransferSize;
+			return -1;
 		}
 
 		public ErrorPacket ReadError(byte[] packet)

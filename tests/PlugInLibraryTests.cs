@@ -46,4 +46,34 @@ public class PlugInLibraryTests
         Assert.Equal(new[] { "LD0" }, ied3.Descendants(Scl + "LDevice").Select(e => (string)e.Attribute("inst")));
         Assert.Equal(5, root.Descendants(Scl + "ExtRef").Count());
     }
+
+    [Fact]
+    public void P7_ReduceComplexityTakesTheFirstIedWithInputsAndEachBlocksOwnDevice()
+    {
+        string file = Ui.Copy("ThreeIeds.cid");
+        XElement scl = XElement.Load(file);
+        // IED2's control block moves to its second logical device.
+        XElement publisher = scl.Descendants(Scl + "LDevice").First();
+        publisher.SetAttributeValue("inst", "LD1");
+        foreach (XElement reference in publisher.Descendants(Scl + "FCDA").Concat(scl.Descendants(Scl + "ExtRef")))
+            reference.SetAttributeValue("ldInst", "LD1");
+        publisher.AddBeforeSelf(new XElement(Scl + "LDevice", new XAttribute("inst", "LD0"), new XElement(Scl + "LN0", new XAttribute("lnClass", "LLN0"), new XAttribute("inst", ""), new XAttribute("lnType", "LLN0_T"))));
+        XElement inputs = scl.Descendants(Scl + "Inputs").Single();
+        inputs.Elements(Scl + "ExtRef").First().Attribute("prefix").Remove();
+        inputs.Add(new XElement(Scl + "ExtRef", new XAttribute("iedName", "IED3"), new XAttribute("ldInst", "LD1"), new XAttribute("prefix", ""), new XAttribute("lnClass", "GGIO"), new XAttribute("lnInst", "3"), new XAttribute("doName", "Ind1"), new XAttribute("daName", "stVal")));
+        XElement later = new XElement(scl.Elements(Scl + "IED").Last());
+        later.SetAttributeValue("name", "IED9");
+        scl.Add(later);
+        scl.Save(file);
+
+        DRAVEVIOSclParser parser = new DRAVEVIOSclParser();
+        parser.ReduceComplexity(file);
+        string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cid");
+        parser.Save(saved);
+        Assert.Equal("E1", parser.iedToBeConfiguredName);
+        XElement[] extRefs = XElement.Load(saved).Elements(Scl + "IED").First().Descendants(Scl + "ExtRef").ToArray();
+        Assert.Equal("IED2LD1/GGIO1$Ind1$stVal", ((string)extRefs[0].Attribute("intAddr")).Split('_')[0]);
+        Assert.All(extRefs.Take(5), e => Assert.Equal("LD1", (string)e.Attribute("srcLDInst")));
+        Assert.Null(extRefs[5].Attribute("srcCBName"));
+    }
 }

@@ -31,6 +31,22 @@ public class RulesTests
         Assert.Equal(-20, parser.sintaxNatural("( LI000 AND LNI001 ) ) -> (Temporary 1)"));
     }
 
+    [Fact]
+    public void MixedOperatorsKeepTheirNegation_BadTextIsRejectedNotThrown()
+    {
+        ExpressionParser parser = new ExpressionParser(Plc());
+        Assert.True(parser.sintaxNatural("( LI000 AND LI001 NAND LI002 ) -> (Temporary 1)") > 0);
+        Assert.Contains(",AN02,", parser.fwlang);
+        foreach (string bad in new[] { "LI000 AND LI00", "lI002 AND_MASK 0000FF", "LI000 AND   ", "( LI000 AND LI001 ) -> (Nothing)", "( LI000 AND LI001 ) -> Not(Temporary 1)x" })
+            Assert.True(parser.sintaxNatural(bad) <= 0, bad);
+
+        parser old = new parser(Plc());
+        Assert.True(old.sintaxNatural("( LI00 OR LI01 NOR LI02 ) -> (Temporary 1)") > 0);
+        Assert.Contains(",ON02,", old.fwlang);
+        foreach (string bad in new[] { "LI00 AND LI0", "lI02 AND_MASK 0000FF", "( LI00 AND LI01 ) -> Not(Temporary 1)x" })
+            Assert.True(old.sintaxNatural(bad) <= 0, bad);
+    }
+
     private static Panel Operands(DRAVEVIO_PLC plc, params string[] texts)
     {
         Panel panel = new Panel();
@@ -83,5 +99,28 @@ public class RulesTests
         Assert.Equal(new[] { "GCB1" }, parser.root.Descendants(ns + "GSE").Select(e => (string)e.Attribute("cbName")));
         Assert.Empty(parser.root.Descendants(ns + "Private"));
         Assert.DoesNotContain("UNUSED_T", parser.root.Descendants(ns + "LNodeType").Select(e => (string)e.Attribute("id")));
+    }
+
+    [Fact]
+    public void ParserTakesTheFirstIedWithInputs_OptionalExtRefAttributesMayBeMissing()
+    {
+        string file = Ui.Copy("Plain.cid");
+        XNamespace ns = "http://www.iec.ch/61850/2003/SCL";
+        XElement scl = XElement.Load(file);
+        XElement inputs = scl.Descendants(ns + "Inputs").Single();
+        inputs.Elements(ns + "ExtRef").First().Attribute("prefix").Remove();
+        inputs.Add(new XElement(ns + "ExtRef", new XAttribute("iedName", "IED2"), new XAttribute("ldInst", "LD0"), new XAttribute("lnClass", "LLN0"), new XAttribute("doName", "Mod"), new XAttribute("daName", "stVal")));
+        scl.Descendants(ns + "DataSet").First().AddFirst(new XElement(ns + "FCDA", new XAttribute("ldInst", "LD0"), new XAttribute("lnClass", "LLN0"), new XAttribute("doName", "Mod"), new XAttribute("daName", "stVal"), new XAttribute("fc", "ST")));
+        XElement later = new XElement(scl.Elements(ns + "IED").Last());
+        later.SetAttributeValue("name", "IED9");
+        scl.Add(later);
+        scl.Save(file);
+
+        DRAVEVIO_SCL_Parser parser = new DRAVEVIO_SCL_Parser();
+        Assert.True(parser.Parse(file, 0));
+        Assert.Equal("E1", parser.iedToBeConfiguredName);
+        XElement[] extRefs = parser.root.Elements(ns + "IED").First().Descendants(ns + "ExtRef").ToArray();
+        Assert.Equal("IED2LD0/GGIO1$Ind1$stVal_BOOLEAN_000", (string)extRefs[0].Attribute("intAddr"));
+        Assert.Equal("GCB1", (string)extRefs.Last().Attribute("srcCBName"));
     }
 }

@@ -76,11 +76,12 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
         {
             try
             {
-                return new Icon(
+                using (var icon = new Icon(
                     PCMUtils.GetFileLocation("emax2.ico"),
                     ICON_DIMENSION,
                     ICON_DIMENSION
-                ).ToBitmap();
+                ))
+                    return icon.ToBitmap();
             }
             catch (Exception ex)
             {
@@ -384,6 +385,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
                     // Disposed in every case, since a form shown with ShowDialog is not disposed
                     // on close.
                     wizard.Dispose();
+                    // Form disposal does not release the icon it was given.
+                    wizard.Icon.Dispose();
                 }
             }));
 
@@ -575,7 +578,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
                 // Quotes are stripped so the IP cannot end the quoted argument early; a null IP
                 // becomes an empty argument.
                 string safeIpAddress = (ipAddress ?? "").Replace("\"", "");
-                Process puttool = Process.Start(regVal, "\"" + sclFile + "\" \"" + safeIpAddress + "\"");
+                using Process puttool = Process.Start(regVal, "\"" + sclFile + "\" \"" + safeIpAddress + "\"");
                 // Blocks the calling thread until the external tool exits.
                 puttool.WaitForExit();
                 // Logged only after the tool has exited, not when it is launched.

@@ -82,15 +82,15 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.CDS
             if (string.IsNullOrEmpty(token))
                 return token;
             // fb.Name is put into the pattern without escaping, so regex characters in it change
-            // what matches. Only the first match is used to find the number, but Replace swaps out
-            // every occurrence of that text.
+            // what matches. Only the first match is used to find the number; every occurrence of
+            // that name and number, and not a longer number that starts with it, is swapped out.
             var re = string.Format(@"{0}\d+", fb.Name); //FB name + FB-Nr
             var match = Regex.Match(token, re, RegexOptions.CultureInvariant);
             if (!match.Success)
                 return token;
 
             // Example: "Ptoc1.Op" with Name "Ptoc" and instance 3 gives "Ptoc3.Op".
-            return token.Replace(match.Value, fb.Name + fb.InstanceNumber.ToString(CultureInfo.InvariantCulture)); //pre4 typical: [FBName][Nr]
+            return Regex.Replace(token, Regex.Escape(match.Value) + @"(?!\d)", m => fb.Name + fb.InstanceNumber.ToString(CultureInfo.InvariantCulture)); //pre4 typical: [FBName][Nr]
         }
 
         public static string UnpatchFunctionName(IFunctionBlock fb)

@@ -162,6 +162,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
             if (_pcmWizardControl != null)
             {
                 _pcmWizardControl.FinishClick -= _finishButtonClick;
+                _pcmWizardControl.CancelClick -= _cancelButtonClick;
                 _pcmWizardControl = null;
             }
 
@@ -283,6 +284,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
             _pcmWizardDialog.Size = DIALOG_SIZE;
             _pcmWizardControl.FinishClick += _finishButtonClick;
             _pcmWizardControl.CancelClick += _cancelButtonClick;
+            _introPage.Enter += _introPageEntered;
             _pcmWizardDialog.FormClosed += _pcmWizardDialog_FormClosed;
             _pcmWizardDialog.Disposed += _pcmWizardDialog_Disposed;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using DRAVEVIO.ELVAVEX.EMax2ConnPack.TypeData;
 using DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities;
@@ -73,7 +74,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Forms
 						}
 						// The continuation runs off the UI thread, so the result is set through
 						// Invoke.
-						_progressDialog.Invoke(new MethodInvoker(() => _progressDialog.DialogResult = t.IsCompleted ? DialogResult.OK : DialogResult.Cancel));
+						_progressDialog.Invoke(new MethodInvoker(() => _progressDialog.DialogResult = t.Status == TaskStatus.RanToCompletion ? DialogResult.OK : DialogResult.Cancel));
 					}
                 );
         }

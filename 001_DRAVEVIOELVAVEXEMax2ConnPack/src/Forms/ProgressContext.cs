@@ -21,9 +21,9 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Forms
         public event Action<int> ProgressChanged = delegate {  };
 
         /// <summary>
-        /// The overall progress is split into three equal shares, one per updater.
+        /// The overall progress is split into two equal shares, one per updater.
         /// </summary>
-        private const int NUMBER_OF_PROGRESS_UPDATERS = 3;
+        private const int NUMBER_OF_PROGRESS_UPDATERS = 2;
         private const int MAX_PROGRESS = 100;
 
         private readonly DispatcherProgress _cdsProgress;
@@ -38,7 +38,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Forms
         {
             Utils.ThrowIfNull(iedNso, nameof(iedNso));
 
-            //We need to split the progress (3 components, each 33.3% )
+            //We need to split the progress (2 components, each 50% )
             _cdsProgress = new DispatcherProgress();
             // Handlers are detached in Dispose so the context stops raising ProgressChanged
             // afterwards.
@@ -86,9 +86,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Forms
 
         private void OnProgressChanged()
         {
-            // Only two of the three shares are fed here, so with both at 100 the result is 200 /
-            // 3.0, about 66.7.
-            double wholeN = (_cdsPercentage + _wizardPercentage) / 3.0;
+            // With both at 100 the result is 200 / 2.0, that is 100.
+            double wholeN = (_cdsPercentage + _wizardPercentage) / (double)NUMBER_OF_PROGRESS_UPDATERS;
             // The cap keeps the value at 100 or less even if a reporter sends more than 100.
             int percentage = Math.Min(Utils.ConvertTo<int>(wholeN), MAX_PROGRESS);
 

@@ -21,9 +21,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Forms
             Utils.ThrowIfNull(operation, nameof(operation));
 
             var productVersion = iedNso.Kernel.ProductVersion;
-            // Version equality compares every component, so this matches 2.6 only when build and
-            // revision are unset.
-            if (productVersion == new Version(2, 6))
+            // Any 2.6, whatever its build and revision.
+            if (productVersion.Major == 2 && productVersion.Minor == 6)
             {
                 return new PCMProgressDialog(cancellationTokenSource, operation) { Context = new ProgressContext(iedNso) };
             }

@@ -385,9 +385,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.PST
         #region Random
         public object GetRandomParamValue()
         {
-            // Seeded from the clock ticks cast to int. Calls made within the same tick get the
-            // same sequence.
-            var prng = new Random((int)DateTime.Now.Ticks);
+            // Seeded from a new Guid, so calls made within the same clock tick still differ.
+            var prng = new Random(Guid.NewGuid().GetHashCode());
 
             switch (Type)
             {
@@ -415,9 +414,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.PST
                     // empty ValueChoice makes Min throw.
                     var minIntValue = (int)ValueChoice.Min(val => val.Value);
                     var maxIntValue = (int)ValueChoice.Max(val => val.Value);
-                    // Random.Next's upper bound is exclusive, so with choices 0 and 1 the result
-                    // is always 0.
-                    return prng.Next(minIntValue, maxIntValue);
+                    // Random.Next's upper bound is exclusive, so it is one past the largest choice.
+                    return prng.Next(minIntValue, maxIntValue + 1);
 
                 case ParameterType.ptDate:
                     var dateTypeMinValue = new DateTime(2012, 2, 25);

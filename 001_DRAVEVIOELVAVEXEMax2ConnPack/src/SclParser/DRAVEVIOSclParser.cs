@@ -55,9 +55,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
 
             //Save IED to be configured
             var firstIed = false;
-            // The loop does not stop after a match; the break only leaves the inner Inputs loop.
-            // So the IED chosen is the last one in document order that has any Inputs descendant,
-            // not the first.
+            // The first IED in document order that has any Inputs descendant is chosen.
             foreach (var ied in root.Descendants(ns + "IED"))
             {   
                 foreach (var ins in ied.Descendants(ns + "Inputs"))
@@ -68,6 +66,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                     firstIed = true;
                     break;
                 }
+                if (firstIed)
+                    break;
             }
 
 
@@ -525,10 +525,10 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                                 
                                 if (iedSrc.Attribute("name").Value == extRef.Attribute("iedName").Value){
                                     foreach (var ldeviceSrc in iedSrc.Descendants(ns + "LDevice")) {
-                                        foreach (var gseSrc in iedSrc.Descendants(ns + "GSEControl")) {
+                                        foreach (var gseSrc in ldeviceSrc.Descendants(ns + "GSEControl")) {
                                             foreach (var nodeSrc in gseSrc.Descendants(ns + "IEDName")) {
                                                 if (nodeSrc.Value == iedToBeConfiguredName) {
-                                                    foreach (var dSetSrc in iedSrc.Descendants(ns + "DataSet")) {
+                                                    foreach (var dSetSrc in ldeviceSrc.Descendants(ns + "DataSet")) {
                                                         if (dSetSrc.Attribute("name").Value == gseSrc.Attribute("datSet").Value) { 
                                                             var found = false;
                                                             foreach (var fcdaSrc in dSetSrc.Descendants(ns + "FCDA")){
@@ -538,10 +538,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                                                                 // entry.
                                                                 if (fcdaSrc.Attribute("lnClass").Value == extRef.Attribute("lnClass").Value | found) {
                                                                     serGseControlSrcCBName.Add(gseSrc.Attribute("name").Value);
-                                                                    // The LDevice recorded comes from the outer loop
-                                                                    // over every LDevice of the source IED, not from the
-                                                                    // FCDA ldInst. The first LDevice in document order
-                                                                    // is paired with the match.
+                                                                    // The LDevice recorded is the one that holds the
+                                                                    // control block and its DataSet.
                                                                     serGseControlsrcLDInstl.Add(ldeviceSrc.Attribute("inst").Value);
                                                                     found = true;
                                                                     fc = true;
@@ -571,14 +569,13 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                             extRef.Add(new XAttribute("serviceType", "GOOSE"));
                         }
 
-                        // If no control block was found, the queue is empty and indexing it throws
-                        // ArgumentOutOfRangeException.
-                        srcCBName = serGseControlSrcCBName[0];
+                        // If no control block was found, the queue is empty and both names are null.
+                        srcCBName = serGseControlSrcCBName.FirstOrDefault();
                         // Remove by value drops the first equal string. Since the first element is
                         // being removed, this acts like a dequeue.
-                        serGseControlSrcCBName.Remove(serGseControlSrcCBName[0]);
-                        srcLDInst = serGseControlsrcLDInstl[0];
-                        serGseControlsrcLDInstl.Remove(serGseControlsrcLDInstl[0]);
+                        serGseControlSrcCBName.Remove(srcCBName);
+                        srcLDInst = serGseControlsrcLDInstl.FirstOrDefault();
+                        serGseControlsrcLDInstl.Remove(srcLDInst);
 
                         if (extRef.Attribute("srcCBName") == null) {
                             if (srcCBName != null) {
@@ -586,7 +583,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                             }
                         }
 
-                        if (extRef.Attribute("srcLDInst") == null) {
+                        if (extRef.Attribute("srcLDInst") == null && srcLDInst != null) {
                             extRef.Add(new XAttribute("srcLDInst", srcLDInst));
                         }
 
@@ -599,9 +596,9 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                         if (extRef.Attribute("intAddr") == null) {
                             // This builds a path like the IED name, then ldInst, "/", prefix,
                             // lnClass, lnInst, "$" doName, "$" daName. For example, "P1" "LD1" "/"
-                            // "" "XCBR" "1" "$Pos$stVal" gives "P1LD1/XCBR1$Pos$stVal". All seven
-                            // attributes must be present, or .Value on a null throws.
-                            extRef.Add(new XAttribute("intAddr", extRef.Attribute("iedName").Value + extRef.Attribute("ldInst").Value + "/" + extRef.Attribute("prefix").Value + extRef.Attribute("lnClass").Value + extRef.Attribute("lnInst").Value + "$" + extRef.Attribute("doName").Value + "$" + extRef.Attribute("daName").Value));
+                            // "" "XCBR" "1" "$Pos$stVal" gives "P1LD1/XCBR1$Pos$stVal". An absent
+                            // attribute, such as the optional prefix, adds nothing.
+                            extRef.Add(new XAttribute("intAddr", (string)extRef.Attribute("iedName") + (string)extRef.Attribute("ldInst") + "/" + (string)extRef.Attribute("prefix") + (string)extRef.Attribute("lnClass") + (string)extRef.Attribute("lnInst") + "$" + (string)extRef.Attribute("doName") + "$" + (string)extRef.Attribute("daName")));
                         }
                     }
                 }

@@ -154,8 +154,10 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
 
         public static Dictionary<TKey, TValue> Merge<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, Dictionary<TKey, TValue> another)
         {
+            // A key in both takes the value from another.
             return dictionary.Concat(another)
-                .ToDictionary(kvp => kvp.Key, kvp => kvp.Value, dictionary.Comparer);
+                .GroupBy(kvp => kvp.Key, dictionary.Comparer)
+                .ToDictionary(group => group.Key, group => group.Last().Value, dictionary.Comparer);
         }
 
         #endregion

@@ -65,6 +65,8 @@ namespace IEC61850
                     foundIED = true;
                     break;
                 }
+                if (foundIED)
+                    break;
             }
             
 
@@ -535,7 +537,7 @@ namespace IEC61850
                                                                     // FCDA and every later one in the dataset each queue
                                                                     // the control block again. Each queued entry is
                                                                     // consumed by one later ExtRef from the same IED.
-                                                                    if ((datasetElement.Attribute("lnClass").Value == extRef.Attribute("lnClass").Value && datasetElement.Attribute("lnInst").Value == extRef.Attribute("lnInst").Value) || found)
+                                                                    if ((datasetElement.Attribute("lnClass").Value == extRef.Attribute("lnClass").Value && ((string)datasetElement.Attribute("lnInst") ?? "") == ((string)extRef.Attribute("lnInst") ?? "")) || found)
                                                                     {
                                                                         gseNameList.Add(pubBlk.Attribute("name").Value);
                                                                         ldNameList.Add(ld.Attribute("inst").Value);
@@ -583,7 +585,7 @@ namespace IEC61850
                                                                     bool datasetFound = false;
                                                                     foreach (XElement datasetElement in dataSet.Descendants(ns + "FCDA"))
                                                                     {
-                                                                        if ((datasetElement.Attribute("lnClass").Value == extRef.Attribute("lnClass").Value && datasetElement.Attribute("lnInst").Value == extRef.Attribute("lnInst").Value) || datasetFound)
+                                                                        if ((datasetElement.Attribute("lnClass").Value == extRef.Attribute("lnClass").Value && ((string)datasetElement.Attribute("lnInst") ?? "") == ((string)extRef.Attribute("lnInst") ?? "")) || datasetFound)
                                                                         {
                                                                             gseNameList.Add(pubBlk.Attribute("name").Value);
                                                                             ldNameList.Add(ld.Attribute("inst").Value);
@@ -721,9 +723,9 @@ namespace IEC61850
                             if (extRef.Attribute("intAddr") == null)
                             {
                                 // Built as iedName + ldInst + "/" + prefix + lnClass + lnInst +
-                                // "$" + doName + "$" + daName. This needs the prefix, doName and
-                                // daName attributes; if any is absent, .Value throws on null.
-                                extRef.Add(new XAttribute("intAddr", extRef.Attribute("iedName").Value + extRef.Attribute("ldInst").Value + "/" + extRef.Attribute("prefix").Value + extRef.Attribute("lnClass").Value + extRef.Attribute("lnInst").Value + "$" + extRef.Attribute("doName").Value + "$" + extRef.Attribute("daName").Value));
+                                // "$" + doName + "$" + daName. An absent attribute, such as the
+                                // optional prefix, adds nothing.
+                                extRef.Add(new XAttribute("intAddr", (string)extRef.Attribute("iedName") + (string)extRef.Attribute("ldInst") + "/" + (string)extRef.Attribute("prefix") + (string)extRef.Attribute("lnClass") + (string)extRef.Attribute("lnInst") + "$" + (string)extRef.Attribute("doName") + "$" + (string)extRef.Attribute("daName")));
                             }
                         }
                         // To differentiate serviceTypes: // 1. Extref element of IEC 61850-7-4 Tag is not present by default [1] // 2. For GOOSE I/Os, serviceType is “GOOSE” [2] // 3. For Sampled value I/Os (we currently don’t have it in custom logic), serviceType, “SMV” [2] // 4. Custom logic currently might not have any I/Os which can be polled thru reporting, // so we don’t have to worry about this this being set as “report” [2]

@@ -688,13 +688,13 @@ namespace IEC61850
             }
             str = str.Trim();
 
-            if ((str.Length > 2) && ((str.Substring(0, 2).Equals("LI"))))
+            if ((str.Length > 4) && ((str.Substring(0, 2).Equals("LI"))))
                 if ((isDigit(str.Substring(2, 1)) > 0) && (isDigit(str.Substring(3, 1)) > 0) && (isDigit(str.Substring(4, 1)) > 0))
                 {
                     values.Push(str.Substring(0, 5));
                     return 5+c;
                 }
-            if ((str.Length > 3) && ((str.Substring(0, 3).Equals("LNI"))))
+            if ((str.Length > 5) && ((str.Substring(0, 3).Equals("LNI"))))
             {
                 if ((isDigit(str.Substring(3, 1)) > 0) && (isDigit(str.Substring(4, 1)) > 0) && (isDigit(str.Substring(5, 1)) > 0))
                 {
@@ -717,7 +717,7 @@ namespace IEC61850
             }
             str = str.Trim();
 
-            if ((str.Length > 2) && ((str.Substring(0, 2).Equals("lI"))))
+            if ((str.Length > 4) && ((str.Substring(0, 2).Equals("lI"))))
                 if ((isDigit(str.Substring(2, 1)) > 0) && (isDigit(str.Substring(3, 1)) > 0) && (isDigit(str.Substring(4, 1)) > 0))
                 {
                     values.Push(str.Substring(0, 5));
@@ -736,7 +736,7 @@ namespace IEC61850
                 if (charstr[c] != (char)' ') break;
             }
             str = str.Trim();
-            if ((str.Length > 2) && ((str.Substring(0, 2).Equals("LK"))))
+            if ((str.Length > 9) && ((str.Substring(0, 2).Equals("LK"))))
             {
                 if ((isEsa(str.Substring(2, 1)) > 0) && (isEsa(str.Substring(3, 1)) > 0) && (isEsa(str.Substring(4, 1)) > 0) && (isEsa(str.Substring(5, 1)) > 0) && (isEsa(str.Substring(6, 1)) > 0) && (isEsa(str.Substring(7, 1)) > 0) && (isEsa(str.Substring(8, 1)) > 0) && (isEsa(str.Substring(9, 1)) > 0))
                 {
@@ -746,7 +746,7 @@ namespace IEC61850
             }
             else
             {
-                if ((isEsa(str.Substring(0, 1)) > 0) && (isEsa(str.Substring(1, 1)) > 0) && (isEsa(str.Substring(2, 1)) > 0) && (isEsa(str.Substring(3, 1)) > 0) && (isEsa(str.Substring(4, 1)) > 0) && (isEsa(str.Substring(5, 1)) > 0) && (isEsa(str.Substring(6, 1)) > 0) && (isEsa(str.Substring(7, 1)) > 0))
+                if ((str.Length > 7) && (isEsa(str.Substring(0, 1)) > 0) && (isEsa(str.Substring(1, 1)) > 0) && (isEsa(str.Substring(2, 1)) > 0) && (isEsa(str.Substring(3, 1)) > 0) && (isEsa(str.Substring(4, 1)) > 0) && (isEsa(str.Substring(5, 1)) > 0) && (isEsa(str.Substring(6, 1)) > 0) && (isEsa(str.Substring(7, 1)) > 0))
                 {
                     values.Push(str.Substring(0, 8));
                     return 8+c;
@@ -792,7 +792,7 @@ namespace IEC61850
                 if (charstr[c] != (char)' ') break;
             }
             str = str.Trim();
-            if (str.ToCharArray()[0] == (char)'(')
+            if (str.Length > 0 && str.ToCharArray()[0] == (char)'(')
                 return 1+c;
             else
                 return 0;
@@ -807,7 +807,7 @@ namespace IEC61850
                 if (charstr[c] != (char)' ') break;
             }
             str = str.Trim();
-            if (str.ToCharArray()[0] == (char)')')
+            if (str.Length > 0 && str.ToCharArray()[0] == (char)')')
                 return 1+c;
             else
                 return 0;
@@ -817,8 +817,9 @@ namespace IEC61850
 
         /// <summary>
         /// Matches "-&gt; Not(name)" or "-&gt; (name)". It looks the name up in outputList by
-        /// fields[0] and pushes "SN" or "S" followed by its fields[2] code. The name compared runs
-        /// to the end of the text minus one character, so the ')' must be the last character.
+        /// fields[0] and pushes "SN" or "S" followed by its fields[2] code; a name not in the list
+        /// is no match. The name compared runs to the end of the text minus one character, so the
+        /// ')' must be the last character.
         /// </summary>
         public int isOutput(string fw)
         {
@@ -838,7 +839,7 @@ namespace IEC61850
             {
                 int i = this.isIdentifier(str.Substring(7, str.Length - 7));
                 s = i;
-                if (i > 0 && charsr[7 + s] == (char)')')
+                if (i > 0 && charsr[7 + s] == (char)')' && this.plc.outputList.Exists(d => d.fields[0].ToString().Equals(str.Substring(7, s))))
                 {
                     foreach (Descriptor var in this.plc.outputList)
                     {
@@ -848,14 +849,14 @@ namespace IEC61850
                         }
                     }
                     // Counts the 7-character prefix, the name, the ')' and the leading spaces.
-                    return 8+s+c+1;
+                    return 7+s+c+1;
                 }
             }
             else if ((str.Length > 4) && ((str.Substring(0, 4).Equals("-> ("))))
             {
                 int j = this.isIdentifier(str.Substring(4, str.Length - 4));
                 s=j;
-                if (j > 0 && charsr[4 + s] == (char)')')
+                if (j > 0 && charsr[4 + s] == (char)')' && this.plc.outputList.Exists(d => d.fields[0].ToString().Equals(str.Substring(4, s))))
                 {
                     foreach (Descriptor var2 in this.plc.outputList)
                     {
@@ -1156,8 +1157,8 @@ namespace IEC61850
                         opstr = opname.Substring(0, 1);
                         VSQ = int.Parse(opname.Substring(1, opname.Length - 1));
                     }
-                    // Compares only the prefix, so "A" also matches the start of "AN02" and "a02".
-                    if (opid.Substring(0, opstr.Length).Equals(opstr))
+                    // Compares the whole operator without its count, so "A" does not match "AN02" or "a02".
+                    if (opid.Substring(0, opid.Length - 2).Equals(opstr))
                     {
                         VSQ++;
                         // The count is always written with two digits.

@@ -613,13 +613,13 @@ public int isEsa(string fw)
 		   
 		   for(ws=0;ws<chs.Length;ws++)if(chs[ws]!=' ')break;
 		    str = (str.Trim());
-		    if(str.Length>2)
+		    if(str.Length>3)
 			    if(str.Substring(0, 2).Equals("LI")&& (isDigit(str.Substring(2, 1))>0)&&(isDigit(str.Substring(3, 1))>0))
 			       {
 				    values.Push(str.Substring(0,4));
 				    return 4+ws;
 			       }
-		    if(str.Length>3)
+		    if(str.Length>4)
 			    if(str.Substring(0, 3).Equals("LNI")&& (isDigit(str.Substring(3, 1))>0)&&(isDigit(str.Substring(4, 1))>0))
 			       {
 				     values.Push(str.Substring(0,5));
@@ -636,7 +636,7 @@ public int isEsa(string fw)
 		   
 		   for(ws=0;ws<chs.Length;ws++)if(chs[ws]!=' ')break;
 		    str = (str.Trim());
-		    if(str.Length>2)
+		    if(str.Length>3)
 			    if(str.Substring(0,2).Equals("lI")&& (isDigit(str.Substring(2,1))>0)&&(isDigit(str.Substring(3,1))>0))
 			       {
 				    values.Push(str.Substring(0,4));
@@ -657,7 +657,7 @@ public int isEsa(string fw)
 		   
 		   for(ws=0;ws<chs.Length;ws++)if(chs[ws]!=' ')break;
 		    str = (str.Trim());
-		    if(str.Length>2 && str.Substring(0, 2).Equals("LK"))
+		    if(str.Length>9 && str.Substring(0, 2).Equals("LK"))
 			    {
 				  if(isEsa(str.Substring(2, 1))>0 && isEsa(str.Substring(3, 1))>0 
 				     && isEsa(str.Substring(4, 1))>0 && isEsa(str.Substring(5, 1))>0 
@@ -669,7 +669,7 @@ public int isEsa(string fw)
 				   }
 			    }else
 			    {
-			      if(isEsa(str.Substring(0, 1))>0 && isEsa(str.Substring(1, 1))>0 
+			      if(str.Length>7 && isEsa(str.Substring(0, 1))>0 && isEsa(str.Substring(1, 1))>0 
 				     && isEsa(str.Substring(2, 1))>0 && isEsa(str.Substring(3, 1))>0 
 				     && isEsa(str.Substring(4, 1))>0 && isEsa(str.Substring(5, 1))>0
 				     && isEsa(str.Substring(6, 1))>0 && isEsa(str.Substring(7, 1))>0 )
@@ -716,7 +716,7 @@ public int isEsa(string fw)
 		   
 		   for(ws=0;ws<chs.Length;ws++)if(chs[ws]!=' ')break;
 		    str = (str.Trim());
-		    if(str.ToCharArray()[0]=='(')
+		    if(str.Length>0 && str.ToCharArray()[0]=='(')
 		        {
 		         return 1+ws;
 		        }
@@ -731,7 +731,7 @@ public int isEsa(string fw)
 		   
 		   for(ws=0;ws<chs.Length;ws++)if(chs[ws]!=' ')break;
 		    str = (str.Trim());
-		    if(str.ToCharArray()[0]==')')
+		    if(str.Length>0 && str.ToCharArray()[0]==')')
 		        {
 		         return 1+ws;
 		         }
@@ -741,7 +741,7 @@ public int isEsa(string fw)
 		/// <summary>
 		/// The name is compared against the whole remainder minus its last character, which assumes
 		/// ')' is the final character of the text. The S code carries fields[2] of the matching
-		/// output.
+		/// output; a name not in the list is no match.
 		/// </summary>
 		public int isOutput(string fw)
 		{
@@ -757,7 +757,7 @@ public int isEsa(string fw)
 		    if(str.Length>7 && str.Substring(0,7).Equals("-> Not(")) 
 			{
 			    if((ni=isIdentifier(str.Substring(7,str.Length-7)))>0 
-                                && test[7+ni]==')')
+                                && test[7+ni]==')' && plc.outputList.Exists(d => d.fields[0].ToString().Equals(str.Substring(7,ni))))
 		    		{
 		    		foreach(Descriptor dOutput in plc.outputList)
 		    		{
@@ -766,14 +766,14 @@ public int isEsa(string fw)
 		    			if(dOutput.fields[0].ToString().Equals(str.Substring(7,str.Length-8)))
 		    			{ op_add_operation_logical("SN"+dOutput.fields[2]);}
 		    		}
-		    			return 8+ni+ws+1;
+		    			return 7+ni+ws+1;
 		    		}
 		    }
 		    /*-> (id)*/
 		    else if(str.Length>4 && str.Substring(0,4).Equals("-> (")) 
 			{
 			    if((ni=isIdentifier(str.Substring(4,str.Length-4)))>0 
-                                && test[4+ni]==')')
+                                && test[4+ni]==')' && plc.outputList.Exists(d => d.fields[0].ToString().Equals(str.Substring(4,ni))))
 		    		{
 		    		foreach(Descriptor dOutput in plc.outputList)
 		    		{
@@ -1024,9 +1024,9 @@ public int isEsa(string fw)
 		       			stemp1=stemp.Substring(0,1);
 		       			ntr = Int32.Parse(stemp.Substring(1, stemp.Length-1));
 		      		     }
-	      		 	// Compares only the prefix, so "A" and "AN" are different kinds, while "A02"
-	      		 	// and "A02" merge.
-	      		 	if((opid.Substring(0,stemp1.Length).Equals(stemp1))==true)
+	      		 	// Compares the whole operator without its count, so "A" and "AN" are different
+	      		 	// kinds, while "A02" and "A02" merge.
+	      		 	if((opid.Substring(0,opid.Length-2).Equals(stemp1))==true)
 	      			      {
 		       			ntr ++;
 		       			String str2 = ntr.ToString("00");

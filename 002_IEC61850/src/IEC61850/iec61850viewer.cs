@@ -161,7 +161,6 @@ namespace IEC61850
                 if (iedRoot == null)
                 {
                     iedRoot = new TreeNode("IED");
-                    treeView.Nodes.Add(iedRoot);
                     levels.Rows.Add(1, "IED");
                 }
                 levels.Rows.Add(2, ied.Attribute("name").Value);
@@ -229,13 +228,18 @@ namespace IEC61850
 
             // Each PLC Private element is moved out of the XML into the text boxes here. The
             // formula text becomes the only copy, and mergeXML_File writes it back under every
-            // Inputs element on save. ToList is needed because elements are removed while looping.
+            // Inputs element on save, so only the copies under the first Inputs that holds any are
+            // loaded. ToList is needed because elements are removed while looping.
+            XElement formulaInputs = null;
             foreach (XElement privateElement in sclParser.root.Descendants(sclParser.ns + "Private").ToList())
             {
                 if (PlcPrivateType != (string)privateElement.Attribute("type"))
                     continue;
 
-                AppendFormulaLine(privateElement.Value);
+                if (formulaInputs == null)
+                    formulaInputs = privateElement.Parent;
+                if (privateElement.Parent == formulaInputs)
+                    AppendFormulaLine(privateElement.Value);
                 privateElement.Remove();
             }
 

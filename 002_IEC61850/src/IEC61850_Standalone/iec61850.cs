@@ -489,17 +489,14 @@ namespace IEC61850_Standalone
 
         private void iec61850viewer1_WriteState(object sender, StateEventArgs e)
         {
-            // Only the menu entry follows WriteState; the tool-strip write button is driven by
-            // SaveState instead.
+            // The menu entry and the tool-strip write button both follow WriteState.
             m_tool_menu_item_write_to_ied.Enabled = e.State;
+            m_tool_strip_item_write_to_ied.Enabled = e.State;
         }
 
         private void iec61850viewer1_SaveState(object sender, StateEventArgs e)
         {
-            // Saving and writing to the device are enabled together, so a write is only offered
-            // while a save is possible.
             m_tool_menu_item_save_file.Enabled = e.State;
-            m_tool_strip_item_write_to_ied.Enabled = e.State;
         }
 
         protected override void Dispose(bool disposing)

@@ -68,7 +68,7 @@ namespace TFTPClient
 			int buffer = BlockSize + 4;
 			long bytesReceived = 0;
 
-			BinaryWriter BWriter = new BinaryWriter(File.Open(LocalFile, FileMode.Create));
+			using BinaryWriter BWriter = new BinaryWriter(File.Open(LocalFile, FileMode.Create));
 
 			// resolve ip
 			IPEndPoint remoteEP = new IPEndPoint(Dns.GetHostEntry(Host).AddressList[0], 69);
@@ -76,7 +76,7 @@ namespace TFTPClient
 			// the reply came from.
 			EndPoint localEP = remoteEP;
 
-			Socket UDPSock = new Socket(remoteEP.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
+			using Socket UDPSock = new Socket(remoteEP.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
 
 
 			// send RRQ request
@@ -91,6 +91,7 @@ namespace TFTPClient
 
 			OpCodes op;
 			ErrorPacket transferError = null;
+			int lastBlock = 0;
 			do //loop and get all packets
 			{
 				op = _packetReader.ReadOpCode(recvData);
@@ -98,10 +99,15 @@ namespace TFTPClient
 
 				if (op == OpCodes.DATA) //There are data waiting
 				{
-					bytesReceived = bytesReceived + (recievedLen - 4);
+					// A block sent again after a lost ACK is acknowledged again but not written.
+					if (recvData[2] * 256 + recvData[3] == (lastBlock + 1) % 65536)
+					{
+						lastBlock = recvData[2] * 256 + recvData[3];
+						bytesReceived = bytesReceived + (recievedLen - 4);
 
-					for (int i = 4; i < recievedLen; i++)
-						BWriter.Write(recvData[i]);
+						for (int i = 4; i < recievedLen; i++)
+							BWriter.Write(recvData[i]);
+					}
 
 					// The ACK echoes the block number in bytes 2 and 3 of the DATA packet just
 					// received.
@@ -175,6 +181,9 @@ namespace TFTPClient
 				remoteEP.Port = ((IPEndPoint)localEP).Port; //Get new remote port. Server binds a new port to you for file transfer
 
 				OpCodes op;
+				int lastBlock = 0;
+				// The file size the server gives in its OACK; 65536 when it gives none.
+				long transferSize = 65536;
 				do //loop and get all packets
 				{
 					op = _packetReader.ReadOpCode(recvData);
@@ -182,12 +191,17 @@ namespace TFTPClient
 
 					if (op == OpCodes.DATA) //There are data waiting
 					{
-						bytesReceived = bytesReceived + (recievedLen - 4);
-						if (progress != null)
-							progress.Report((int)(bytesReceived * 100 / (65536)));
+						// A block sent again after a lost ACK is acknowledged again but not written.
+						if (recvData[2] * 256 + recvData[3] == (lastBlock + 1) % 65536)
+						{
+							lastBlock = recvData[2] * 256 + recvData[3];
+							bytesReceived = bytesReceived + (recievedLen - 4);
+							if (progress != null)
+								progress.Report((int)(bytesReceived * 100 / transferSize));
 
-						for (int i = 4; i < recievedLen; i++)
-							BWriter.Write(recvData[i]);
+							for (int i = 4; i < recievedLen; i++)
+								BWriter.Write(recvData[i]);
+						}
 						sendData = _packetBuilder.Ack(recvData[2], recvData[3]);
 
 						if (recievedLen < buffer) //Reciving last piece of file
@@ -198,7 +212,9 @@ namespace TFTPClient
 					}
 					else if (op == OpCodes.OACK) //Options acknowledgment
 					{
-						_packetReader.ReadTransferSize(recvData); //Give packet with data to reader object
+						long size = _packetReader.ReadTransferSize(recvData);
+						if (size > 0)
+							transferSize = size;
 						sendData = _packetBuilder.Ack(0, 0); //NULL ack for OACK
 					}
 					else if (op == OpCodes.ERROR)
@@ -387,10 +403,6 @@ namespace TFTPClient
 
 						bytesSent += sendData.Length - 4;
 
-						// With an empty file the loop ends here and no DATA packet is sent.
-						if (fileSize == 0)
-							break;
-
 						if (sendData.Length >= blockSize + 4)
 						{
 							udpSocket.SendTo(sendData, remoteEP);
@@ -527,7 +539,7 @@ namespace TFTPClient
 							// Percent of the file sent so far; with 1536 of 2048 bytes sent this
 							// reports 75.
 							if (progress != null)
-								progress.Report((int)(bytesSent * 100 / (fileSize)));
+								progress.Report((int)(fileSize == 0 ? 100 : bytesSent * 100 / fileSize));
 						}
 						sendData = _packetBuilder.Data(sendData, block[0], block[1]);
 						if (sendData.Length >= blockSize + 4)
@@ -555,9 +567,6 @@ namespace TFTPClient
 						sendData = BReader.ReadBytes(blockSize);
 						sendData = _packetBuilder.Data(sendData, 0, 1);
 						bytesSent += sendData.Length - 4;
-
-						if (fileSize == 0)
-							break;
 
 						if (sendData.Length >= blockSize + 4)
 						{

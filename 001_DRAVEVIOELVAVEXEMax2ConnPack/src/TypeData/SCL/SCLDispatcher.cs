@@ -153,12 +153,14 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.TypeData.SCL
             }
             catch (TFTPException ex)
             {
-                // Failures are logged here and not passed on to the caller.
+                // Failures are logged here and passed on to the caller.
                 PCMUtils.LogError(ex, Resources.LogErrorTFTPPutFailed, ex.ToString());
+                throw;
             }
             catch (Exception ex)
             {
                 PCMUtils.LogError(ex, Resources.LogErrorTFTPPutFailed, ex.ToString());
+                throw;
             }
 
             PCMUtils.LogInfo(Resources.LogInfoTFTPPutUploadSuccess, sourceFile);

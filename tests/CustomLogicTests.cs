@@ -52,6 +52,16 @@ public class CustomLogicTests
         Assert.All(extRefs, e => Assert.Equal("GCB1", (string)e.Attribute("srcCBName")));
         Assert.Equal("IED2LD0/GGIO1$Ind1$stVal_BOOLEAN_000", (string)extRefs[0].Attribute("intAddr"));
 
+        // The formulas stand under each of two Inputs: listed once, saved once under each.
+        string twice = Ui.Copy("Formulas.cid");
+        XElement scl = XElement.Load(twice);
+        XElement inputs = scl.Descendants().First(e => e.Name.LocalName == "Inputs");
+        inputs.Parent.Parent.Elements().Last().Add(new XElement(inputs.Name, inputs.Elements().Where(e => e.Name.LocalName == "Private")));
+        scl.Save(twice);
+        OpenFromMenu(form, twice);
+        Assert.Single(Ui.Readable(form).Lines, "( LI000 AND LNI001 ) -> (Temporary 1)");
+        Assert.Equal(4, SavedFormulas(twice).Length);
+
         OpenFromMenu(form, Ui.Copy("Formulas.cid"));
         string shown = Ui.Readable(form).Text;
         Assert.Contains("( LI000 AND LNI001 ) -> (Temporary 1)", shown);

@@ -95,6 +95,13 @@ public class HostTests
         read = dispatcher.ReadIEDSCL(host.Device);
         Assert.Equal(".iid", read.Extension);
         Assert.Equal(File.ReadAllBytes(Ui.Copy("Single.iid")), File.ReadAllBytes(read.FullName));
+
+        // The module cannot store the file: the write fails and says so.
+        string deviceCid = Path.Combine(ModuleFolder, "device.cid");
+        File.Delete(deviceCid);
+        Directory.CreateDirectory(deviceCid);
+        try { Assert.ThrowsAny<Exception>(() => dispatcher.WriteIEDSCL(host.Device, new FileInfo(Ui.Copy("Formulas.cid")))); }
+        finally { Directory.Delete(deviceCid); }
     }
 
     [Fact]

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Globals;
 using TFTPClient;
 using Xunit;
@@ -47,14 +51,59 @@ public class ModuleTests
         }
     }
 
+    private class Percentages : IProgress<int>
+    {
+        public readonly List<int> Seen = new List<int>();
+        public void Report(int value) { Seen.Add(value); }
+    }
+
+    /// <summary>
+    /// A module at another loopback address whose first ACK gets lost: it sends block 1 twice,
+    /// then the short block 2.
+    /// </summary>
+    private static Task LostAck(IPAddress address, byte[] content)
+    {
+        UdpClient listener = new UdpClient(new IPEndPoint(address, 69));
+        return Task.Run(() =>
+        {
+            using (listener)
+            using (UdpClient transfer = new UdpClient(new IPEndPoint(address, 0)))
+            {
+                IPEndPoint client = null;
+                listener.Receive(ref client);
+                transfer.Client.ReceiveTimeout = 5000;
+                foreach (int block in new[] { 1, 1, 2 })
+                {
+                    byte[] data = content.Skip((block - 1) * 512).Take(512).ToArray();
+                    transfer.Send(new byte[] { 0, 3, 0, (byte)block }.Concat(data).ToArray(), data.Length + 4, client);
+                    transfer.Receive(ref client);
+                }
+            }
+        });
+    }
+
     [Fact]
     public void T8_ReadFromIedFetchesTheModulesCidFile_AKindItDoesNotHoldFails()
     {
         byte[] device = Content(5 * 512 + 7);
         File.WriteAllBytes(Path.Combine(ModuleFolder, "device.cid"), device);
         string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cid");
-        Assert.True(Session().GetAsync(local, "*.cid", Local(), Module, new Progress<int>()).Result);
+        Percentages progress = new Percentages();
+        Assert.True(Session().GetAsync(local, "*.cid", Local(), Module, progress).Result);
         Assert.Equal(device, File.ReadAllBytes(local));
+        Assert.Equal(100, progress.Seen.Last());
+
+        // A block sent again is written once.
+        IPAddress lossy = IPAddress.Parse("127.0.0.2");
+        byte[] short2 = Content(512 + 10);
+        Task module = LostAck(lossy, short2);
+        Assert.True(Session().Get(local, "device.cid", lossy.ToString()));
+        module.Wait();
+        Assert.Equal(short2, File.ReadAllBytes(local));
+        module = LostAck(lossy, short2);
+        Assert.True(Session().GetAsync(local, "device.cid", Local(), lossy).Result);
+        module.Wait();
+        Assert.Equal(short2, File.ReadAllBytes(local));
 
         File.Delete(Path.Combine(ModuleFolder, "device.iid"));
         Assert.False(Session().GetAsync(local + ".iid", "*.iid", Local(), Module).Result);

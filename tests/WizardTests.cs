@@ -24,8 +24,11 @@ public class WizardTests
         Ui.Find<Button>(wizard, button).PerformClick();
     }
 
-    /// <summary>Creates a device and answers its wizard page by page; the pages seen are recorded.</summary>
-    private static PCMNavigatorStructureObject Create(Host host, Action<PCMConfigurationWizard, List<string>> drive, List<string> pages)
+    /// <summary>
+    /// Creates a device and answers its wizard page by page; the pages seen are recorded. With
+    /// stop, the progress dialog's Stop button is pressed as soon as it shows.
+    /// </summary>
+    private static PCMNavigatorStructureObject Create(Host host, Action<PCMConfigurationWizard, List<string>> drive, List<string> pages, bool stop = false)
     {
         PCMNavigatorStructureObject device = null;
         Exception failure = null;
@@ -37,6 +40,8 @@ public class WizardTests
                     try { drive((PCMConfigurationWizard)f, pages); }
                     catch (Exception e) { failure = e; f.Close(); }
                 }));
+            else if (stop && f is DRAVEVIO.PCM.PCMUILibrary.ProgressDialog)
+                Ui.Find<Button>(f, "_buttonStop").PerformClick();
         });
         if (failure != null)
             throw new Exception("The wizard failed.", failure);
@@ -52,6 +57,8 @@ public class WizardTests
     public void P2_FinishImportsTheEditionsIcdAndInitialisesTheIed()
     {
         Host host = Start();
+        // Any 2.6 host is supported, whatever its build and revision.
+        host.Kernel.ProductVersion = new Version(2, 6, 1, 0);
         List<string> pages = new List<string>();
         PCMNavigatorStructureObject device = Create(host, (wizard, seen) =>
         {
@@ -113,5 +120,16 @@ public class WizardTests
             Assert.True(device.IsDisposed);
             Assert.Empty(host.Subnetwork.Children);
         }
+
+        // Stop pressed on the progress dialog before the IED is initialised.
+        Host stopped = Start();
+        PCMNavigatorStructureObject unfinished = Create(stopped, (wizard, seen) =>
+        {
+            for (int i = 0; i < 3; i++)
+                Click(wizard, "_buttonNext");
+            Click(wizard, "_buttonFinish");
+        }, new List<string>(), true);
+        Assert.True(unfinished.IsDisposed);
+        Assert.Empty(stopped.Subnetwork.Children);
     }
 }

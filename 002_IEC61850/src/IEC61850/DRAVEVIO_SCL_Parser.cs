@@ -781,9 +781,9 @@ namespace IEC61850
                                                             if (DONodeParts.Length > 1)
                                                             {
                                                                 System.Windows.Forms.MessageBox.Show("External Reference DO \"" + ExtRef.Attribute("doName").Value + "\" has a nested structure", "Error: nested DO in ExtRef", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error, System.Windows.Forms.MessageBoxDefaultButton.Button1);
-                                                                // The message box is shown once per DO the loop
-                                                                // visits, so the error can appear several times for
-                                                                // one ExtRef.
+                                                                // The nested lookup does not depend on the DO the
+                                                                // loop visits, so the loop ends after it and the
+                                                                // message is shown once for the ExtRef.
                                                                 status = false;
 
                                                                 foreach (XElement parentElement in selLNT.Descendants(ns + "DO"))
@@ -908,7 +908,7 @@ namespace IEC61850
                                                                 }
                                                             }
 
-                                                            if (ExtRefFound)
+                                                            if (ExtRefFound || DONodeParts.Length > 1)
                                                                 break;
                                                         }
                                                     }

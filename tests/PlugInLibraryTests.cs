@@ -16,16 +16,16 @@ public class PlugInLibraryTests
     {
         string packIcd = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../001_DRAVEVIOELVAVEXEMax2ConnPack/ICDs/Edition2/EMax2_Ed2.icd");
         Iec61850FileRecognizer recognizer = new Iec61850FileRecognizer();
-        Assert.Equal(Iec8150FileType.ICD, recognizer.RecognizeType(packIcd));
-        Assert.Equal(Iec8150FileType.IID, recognizer.RecognizeType(Ui.Copy("Single.iid")));
-        Assert.Equal(Iec8150FileType.CID, recognizer.RecognizeType(Ui.Copy("ThreeIeds.cid")));
+        Assert.Equal(Iec61850FileType.ICD, recognizer.RecognizeType(packIcd));
+        Assert.Equal(Iec61850FileType.IID, recognizer.RecognizeType(Ui.Copy("Single.iid")));
+        Assert.Equal(Iec61850FileType.CID, recognizer.RecognizeType(Ui.Copy("ThreeIeds.cid")));
 
         // One IED that subscribes to something is configured too.
         string subscribing = Ui.Copy("Single.iid");
         XElement single = XElement.Load(subscribing);
         single.Descendants(Scl + "LN0").Single().Add(new XElement(Scl + "Inputs"));
         single.Save(subscribing);
-        Assert.Equal(Iec8150FileType.CID, recognizer.RecognizeType(subscribing));
+        Assert.Equal(Iec61850FileType.CID, recognizer.RecognizeType(subscribing));
     }
 
     [Fact]

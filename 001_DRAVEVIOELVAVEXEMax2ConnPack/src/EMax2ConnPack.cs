@@ -45,7 +45,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
     {
         internal const string NAME = "EMax2_IED";
         private const int ICON_DIMENSION = 16;
-        private static readonly string[] OBJECT_TOOLS = new string[] { "CMTFor61850", "IedUmConfigurationTool" };
+        private static readonly string[] OBJECT_TOOLS = new string[] { PCMTool.SCL, PCMTool.IEDUM };
         private static readonly DataStructureObjectType[] COMMUNICATION_PARENTS_BY_TYPE = new DataStructureObjectType[]
         {
        DataStructureObjectType.PCMStructure_Communication_Protocol_H
@@ -57,16 +57,16 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
         };
         private static readonly string[] PARENTS_BY_NAME = new string[]
         {
-            "IEC61850 Subnetwork",
-            "Bay",
-            "IEDGroup"
+            PCMObjectType.IEC61850SubNetwork,
+            PCMObjectType.Bay,
+            PCMObjectType.IEDGroup
         };
 
 
         private IPCMKernel _kernel;
         private bool _disposed;
 
-        private PCMVerbCollection _prog_tool = new PCMVerbCollection();
+        private PCMVerbCollection _verbs = new PCMVerbCollection();
 
 
         /// <summary>
@@ -99,8 +99,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
 
         public EMax2ConnPack()
         {
-            _prog_tool.Add(new PCMVerb_v2(Resources.WriteWithCustomLogic, WriteWithCustomLogic_Click));
-            _prog_tool.Add(new PCMVerb_v2(Resources.WriteWithoutCustomLogic, WriteWithoutCustomLogic_Click));
+            _verbs.Add(new PCMVerb_v2(Resources.WriteWithCustomLogic, WriteWithCustomLogic_Click));
+            _verbs.Add(new PCMVerb_v2(Resources.WriteWithoutCustomLogic, WriteWithoutCustomLogic_Click));
         }
 
         ~EMax2ConnPack()
@@ -193,7 +193,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
 
         public string GetMemberObjectType(IPCMNavigatorStructureObject nso)
         {
-            return "IED";
+            return PCMObjectType.IED;
         }
 
         public string[] GetObjectTools(IPCMNavigatorStructureObject nso)
@@ -210,7 +210,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
 
         public PCMVerbCollection GetVerbs(IPCMNavigatorStructureObject nso)
         {
-            return _prog_tool;
+            return _verbs;
         }
 
         public void Initialize(IPCMKernel kernel)
@@ -462,7 +462,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
            true,
            "Ethernet port",
            true,
-           "IP");
+           PCMProperty.IP);
                 // A single IEC 61850 protocol with one Ethernet port is offered.
                 var supportedProtocol = new PCMProtocolDefinition_v2(
                     "IEC61850",
@@ -536,9 +536,9 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
         /// </summary>
         private void WriteToIedCustomLogic(bool withCustomLogic, PCMVerbEventArgs e)
         {
-            string ipAddress = PCMUtils.GetDSOProperty<string>(e.Nso, "IP");
+            string ipAddress = PCMUtils.GetDSOProperty<string>(e.Nso, PCMProperty.IP);
             string path = System.IO.Path.GetTempPath();
-            string scltKey = PCMUtils.GetDSOProperty<string>(e.Nso, "SCLTechnicalKey");
+            string scltKey = PCMUtils.GetDSOProperty<string>(e.Nso, PCMProperty.TechnicalKey);
             string sclFile = "";
 
             if (withCustomLogic)
@@ -553,7 +553,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack
             }
 
             IPCMSCLHandler_v11 sclImportExport =
-                PCMUtils.GetServiceTool<IPCMSCLHandler_v11>(_kernel, "SCLHandler");
+                PCMUtils.GetServiceTool<IPCMSCLHandler_v11>(_kernel, PCMUtils.SCLHandlerID);
             sclImportExport.ExportSCL(
             e.Nso,
             sclFile,

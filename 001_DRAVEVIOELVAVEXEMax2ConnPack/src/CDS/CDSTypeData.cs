@@ -71,7 +71,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.CDS
             return _makeTypesHashtable(fbList.ToArray());
         }
 
-        #region Here
+        #region IPCMCDSTypeData_v4 Members
         public ITypeEnumList AnalogInputTypeEnums
         {
             get { return TypeEnumList.Empty; }
@@ -138,7 +138,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.CDS
 
         public int ExecutionOrderCapability
         {
-            get { return 4; }
+            get { return CDS.ExecutionOrderCapability.Automatic; }
         }
 
         public ITypeEnumList FontSizeEnums
@@ -254,7 +254,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.CDS
 
         public int ExtendedExecutionOrderCapability
         {
-            get { return 0; }
+            get { return CDS.ExtendedExecutionOrderCapability.None; }
         }
 
         public ITypeEnumList ChannelSymbolTypeEnums

@@ -18,8 +18,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.CDS
         /// rear images are the same Bitmap, so disposing one disposes both.
         /// </summary>
         private readonly Lazy<Bitmap> _pic = new Lazy<Bitmap>(() => new Bitmap(PCMUtils.GetFileLocation("emax2.ico")));
-        private const string SUB_SEA_HOUSING = "Example housing";
-        public HousingType(IPCMCDSTypeData cdsTypeData): base(cdsTypeData, SUB_SEA_HOUSING)
+        private const string HOUSING_TYPE_NAME = "Example housing";
+        public HousingType(IPCMCDSTypeData cdsTypeData): base(cdsTypeData, HOUSING_TYPE_NAME)
         {
         }
 

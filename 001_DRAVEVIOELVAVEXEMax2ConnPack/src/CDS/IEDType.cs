@@ -13,9 +13,9 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.CDS
     {
         private readonly Lazy<Bitmap> _pic = new Lazy<Bitmap>(() => new Bitmap(PCMUtils.GetFileLocation("emax2.ico")));
         
-        private const string SUB_SEA_IED = "Example IED";
+        private const string IED_TYPE_NAME = "Example IED";
 
-        public IEDType(IPCMCDSTypeData cdsTypeData): base(cdsTypeData, SUB_SEA_IED)
+        public IEDType(IPCMCDSTypeData cdsTypeData): base(cdsTypeData, IED_TYPE_NAME)
         {
         }
 

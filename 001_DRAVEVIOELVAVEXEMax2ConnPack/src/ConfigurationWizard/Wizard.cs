@@ -315,14 +315,14 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
             // The gateway and manufacturer are overwritten from app settings every time a page is
             // entered. A missing key makes the settings lookup return null and the .Value access
             // throw.
-            PCMUtils.SetDSOProperty<string>(IEDNso, "IP-GATEWAY", AppSettings.Instance.GetAppSettings.Settings["DefaultGateway"].Value);
-            PCMUtils.SetDSOProperty<string>(IEDNso, "SCLManufacturer", AppSettings.Instance.GetAppSettings.Settings["Manufacturer"].Value);
+            PCMUtils.SetDSOProperty<string>(IEDNso, PCMProperty.GATEWAY, AppSettings.Instance.GetAppSettings.Settings["DefaultGateway"].Value);
+            PCMUtils.SetDSOProperty<string>(IEDNso, PCMProperty.Manufacturer, AppSettings.Instance.GetAppSettings.Settings["Manufacturer"].Value);
         }
 
         private void communicationPageLeft(object sender, EventArgs e)
         {
-            string ipAddress = PCMUtils.GetDSOProperty<string>(IEDNso, "IP");
-            string technicalKey = PCMUtils.GetDSOProperty<string>(IEDNso, "SCLTechnicalKey");
+            string ipAddress = PCMUtils.GetDSOProperty<string>(IEDNso, PCMProperty.IP);
+            string technicalKey = PCMUtils.GetDSOProperty<string>(IEDNso, PCMProperty.TechnicalKey);
             CommunicationConfigured(this, new CommunicationConfiguredEventArgs(technicalKey, ipAddress));
         }
 
@@ -411,7 +411,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
         {
             // The IP is captured before the import so it can be restored afterwards. The import
             // could otherwise replace the value the user entered.
-            string ipAddress = PCMUtils.GetDSOProperty<string>(IEDNso, "IP");
+            string ipAddress = PCMUtils.GetDSOProperty<string>(IEDNso, PCMProperty.IP);
 
             // The edition is resolved before the mode branch because it is stored in both modes.
             var iec61850Version = WizardUtils.ConvertToIEC61850Version(_iec61850VersionSelectionComboBox.SelectedItem.ToString());
@@ -423,7 +423,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
                 // message, but the edition is still stored below.
                 if (kernel != null)
                 {
-                    handler = PCMUtils.GetServiceTool<SCLHandlerCommon.IPCMSCLHandler_v11>(kernel, "SCLHandler");
+                    handler = PCMUtils.GetServiceTool<SCLHandlerCommon.IPCMSCLHandler_v11>(kernel, PCMUtils.SCLHandlerID);
                 }
                 if (handler != null)
                 {
@@ -433,26 +433,26 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
                     var fullConnPackPath = _cutBinPath(connPackPath);
                     // Gives <pack root><ICDsFolder>\. The edition subfolder and file name are
                     // appended at import time.
-                    var fullIcdFileName = fullConnPackPath + icdFolderName + "\\";
+                    var fullIcdFolder = fullConnPackPath + icdFolderName + "\\";
 
                     var icdFileName = "";
-                    var fullIcdSubFolder = "";
+                    var icdSubFolder = "";
                     // Any edition other than Edition1 falls through to the Edition 2 file.
                     if (iec61850Version == IEC61850Version.Edition1)
                     {
-                        fullIcdSubFolder = AppSettings.Instance.GetAppSettings.Settings["ICDEdition1Folder"].Value;
+                        icdSubFolder = AppSettings.Instance.GetAppSettings.Settings["ICDEdition1Folder"].Value;
                         icdFileName = AppSettings.Instance.GetAppSettings.Settings["ICDEdition1Filename"].Value;
                     }
                     else
                     {
-                        fullIcdSubFolder = AppSettings.Instance.GetAppSettings.Settings["ICDEdition2Folder"].Value;
+                        icdSubFolder = AppSettings.Instance.GetAppSettings.Settings["ICDEdition2Folder"].Value;
                         icdFileName = AppSettings.Instance.GetAppSettings.Settings["ICDEdition2Filename"].Value;
                     }
 
-                    handler.ImportSCL(IEDNso, fullIcdFileName + fullIcdSubFolder + "\\" + icdFileName, new SCLHandlerCommon.SCLImportOptions(SCLHandlerCommon.enumImportType.New,
+                    handler.ImportSCL(IEDNso, fullIcdFolder + icdSubFolder + "\\" + icdFileName, new SCLHandlerCommon.SCLImportOptions(SCLHandlerCommon.enumImportType.New,
                         SCLHandlerCommon.enumTechKeyDesignation.UseLNodeName, SCLHandlerCommon.enumObjectTypeHandling.FixedObjectType, String.Empty, true, false, SCLHandlerCommon.enumPCMVersion.v1_0, false));
 
-                    PCMUtils.SetDSOProperty<string>(IEDNso, "IP", ipAddress);
+                    PCMUtils.SetDSOProperty<string>(IEDNso, PCMProperty.IP, ipAddress);
                 }
             }
 

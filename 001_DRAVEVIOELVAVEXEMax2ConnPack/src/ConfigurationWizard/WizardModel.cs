@@ -38,7 +38,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
             // object with its latest values.
             _state  = new WizardState
             {
-                IEDVersion      = "1.0.0.16288",
+                IEDVersion      = VersionInfo.VERSION,
                 IEC61850Version = _iedNso.GetIEC61850Version()
             };
         }

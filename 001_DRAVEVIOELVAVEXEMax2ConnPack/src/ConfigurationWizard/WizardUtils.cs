@@ -37,15 +37,15 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.ConfigurationWizard
             Utils.ThrowIfNull(state, nameof(state));
             _checkNsoArg(iedNso);
 
-            // The key "WizardState" must match the one read in GetWizardStateFromPDS.
-            iedNso.SetCustomTypeDSOProperty("WizardState", state);
+            // The key must match the one read in GetWizardStateFromPDS.
+            iedNso.SetCustomTypeDSOProperty(WizardProperty.State, state);
         }
 
         public static WizardState GetWizardStateFromPDS(this IPCMNavigatorStructureObject iedNso)
         {
             _checkNsoArg(iedNso);
 
-            return iedNso.GetCustomTypeDSOProperty<WizardState>("WizardState");
+            return iedNso.GetCustomTypeDSOProperty<WizardState>(WizardProperty.State);
         }
 
         public static void SetActiveButton(this WizardDialog wizard, PCMWizardButton button)

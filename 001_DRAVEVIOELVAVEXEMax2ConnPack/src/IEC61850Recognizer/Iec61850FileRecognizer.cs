@@ -5,7 +5,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.IEC61850Recognizer
 {
     public class Iec61850FileRecognizer
     {
-        public Iec8150FileType RecognizeType(string fileName)
+        public Iec61850FileType RecognizeType(string fileName)
         {
             // The default namespace read here prefixes every element lookup; with no xmlns the
             // prefix is "{}", which matches elements in no namespace.
@@ -13,12 +13,12 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.IEC61850Recognizer
             var      xmlns                 = (string) doc.Attribute("xmlns");
             var      xmlnsString           = "{" + xmlns + "}";
             // Counts only IED elements directly under the root.
-            int      subStationElementsCount = doc.Elements(xmlnsString + "IED").Count();
+            int      iedElementsCount = doc.Elements(xmlnsString + "IED").Count();
 
             // More than one IED means a configured file.
-            if (subStationElementsCount > 1)
+            if (iedElementsCount > 1)
             {
-                return Iec8150FileType.CID;
+                return Iec61850FileType.CID;
             }
 
             bool hasSubscriptions = false;
@@ -36,15 +36,15 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.IEC61850Recognizer
 
             if (hasSubscriptions) 
             {
-                return Iec8150FileType.CID;
+                return Iec61850FileType.CID;
             }
 
             // A single IED named TEMPLATE in any case is a template; other single-IED files, and
             // files with no IED, are treated as instance files.
-            if (subStationElementsCount == 1 && doc.Elements(xmlnsString + "IED").FirstOrDefault().Attribute("name").Value.ToUpper() == "TEMPLATE")
-                return Iec8150FileType.ICD;
+            if (iedElementsCount == 1 && doc.Elements(xmlnsString + "IED").FirstOrDefault().Attribute("name").Value.ToUpper() == "TEMPLATE")
+                return Iec61850FileType.ICD;
             else
-                return Iec8150FileType.IID;
+                return Iec61850FileType.IID;
 
         }
     }

@@ -54,7 +54,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
             iedToBeConfiguredConfig = "";
 
             //Save IED to be configured
-            var firstIed = false;
+            var iedFound = false;
             // The first IED in document order that has any Inputs descendant is chosen.
             foreach (var ied in root.Descendants(ns + "IED"))
             {   
@@ -63,10 +63,10 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                     iedToBeConfiguredName = (string) ied.Attribute("name");
                     iedToBeConfiguredType = (string) ied.Attribute("type");
                     iedToBeConfiguredConfig = (string) ied.Attribute("configVersion");
-                    firstIed = true;
+                    iedFound = true;
                     break;
                 }
-                if (firstIed)
+                if (iedFound)
                     break;
             }
 
@@ -74,7 +74,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
             // When no IED has Inputs, the last IED in the document is used instead. If there is no
             // IED at all, the name stays empty, and every later "not the configured IED" test then
             // applies to every IED.
-            if (!firstIed)
+            if (!iedFound)
             {
                 foreach (var ied in root.Descendants(ns + "IED"))
                 {   
@@ -301,44 +301,44 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                                     if (fcda.Attribute("lnClass").Value.ToString() ==
                                         ln.Attribute("lnClass").Value.ToString())
                                     {
-                                        string str1 = "";
-                                        string str2 = "";
+                                        string fcdaLNName = "";
+                                        string lnName = "";
                                         if (fcda.Attribute("prefix") != null)
                                         {
-                                            str1 = str1 + fcda.Attribute("prefix").Value.ToString();
+                                            fcdaLNName = fcdaLNName + fcda.Attribute("prefix").Value.ToString();
                                         }
 
 
                                         if (fcda.Attribute("lnClass") != null)
                                         {
-                                            str1 = str1 + fcda.Attribute("lnClass").Value.ToString();
+                                            fcdaLNName = fcdaLNName + fcda.Attribute("lnClass").Value.ToString();
                                         }
 
 
                                         if (fcda.Attribute("lnInst") != null)
                                         {
-                                            str1 = str1 + fcda.Attribute("lnInst").Value.ToString();
+                                            fcdaLNName = fcdaLNName + fcda.Attribute("lnInst").Value.ToString();
                                         }
 
 
                                         if (ln.Attribute("prefix") != null)
                                         {
-                                            str2 = str2 + ln.Attribute("prefix").Value.ToString();
+                                            lnName = lnName + ln.Attribute("prefix").Value.ToString();
                                         }
 
 
                                         if (ln.Attribute("lnClass") != null)
                                         {
-                                            str2 = str2 + ln.Attribute("lnClass").Value.ToString();
+                                            lnName = lnName + ln.Attribute("lnClass").Value.ToString();
                                         }
 
 
                                         if (ln.Attribute("inst") != null)
                                         {
-                                            str2 = str2 + ln.Attribute("inst").Value.ToString();
+                                            lnName = lnName + ln.Attribute("inst").Value.ToString();
                                         }
 
-                                        if (str1 == str2)
+                                        if (fcdaLNName == lnName)
                                         {
                                             atLeastOne = true;
                                             break;
@@ -408,28 +408,28 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
             {
                 foreach( var dOType in root.Elements(ns + "DataTypeTemplates").Elements(ns + "DOType").ToList())
                 {
-                    var n1 = 0;
+                    var atLeastOne = 0;
                     
                     foreach (var dO in root.Elements(ns + "DataTypeTemplates").Elements(ns + "LNodeType").Elements(ns + "DO"))
                     {
                         if (dOType.Attribute("id").Value.ToString() == dO.Attribute("type").Value.ToString()) {
                             // Any nonzero value keeps the type: 2 means an LNodeType DO uses it,
                             // and 1 means an SDO uses it. The values are never read apart.
-                            n1 = 2;
+                            atLeastOne = 2;
                             break;
                         }
                     }
-                    if (n1 == 0)
+                    if (atLeastOne == 0)
                     {
                         foreach (var sDO in root.Elements(ns + "DataTypeTemplates").Elements(ns + "DOType").Elements(ns + "SDO"))
                         {
                             if (dOType.Attribute("id").Value.ToString() == sDO.Attribute("type").Value.ToString()) {
-                                n1 = 1;
+                                atLeastOne = 1;
                                 break;
                             }
                         }
                     }
-                    if (n1 == 0)
+                    if (atLeastOne == 0)
                     {
                         dOType.Remove();
                     }
@@ -510,7 +510,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                     var srcCBName = "";
                     var srcLDInst = "";
                     IList<string> serGseControlSrcCBName = new List<string>();
-                    IList<string> serGseControlsrcLDInstl = new List<string>();
+                    IList<string> serGseControlSrcLDInst = new List<string>();
                     foreach (var extRef in inputs.Descendants(ns + "ExtRef"))
                     {
                         // The queue is rebuilt when the source IED changes or when the queue has
@@ -519,7 +519,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                         if (srcIEDName != extRef.Attribute("iedName").Value || serGseControlSrcCBName.Count == 0) {
                             var fc = false;
                             serGseControlSrcCBName.Clear();
-                            serGseControlsrcLDInstl.Clear();
+                            serGseControlSrcLDInst.Clear();
                             srcIEDName = extRef.Attribute("iedName").Value;
                             foreach (var iedSrc in root.Descendants(ns + "IED")){
                                 
@@ -540,7 +540,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                                                                     serGseControlSrcCBName.Add(gseSrc.Attribute("name").Value);
                                                                     // The LDevice recorded is the one that holds the
                                                                     // control block and its DataSet.
-                                                                    serGseControlsrcLDInstl.Add(ldeviceSrc.Attribute("inst").Value);
+                                                                    serGseControlSrcLDInst.Add(ldeviceSrc.Attribute("inst").Value);
                                                                     found = true;
                                                                     fc = true;
                                                                 }
@@ -574,8 +574,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                         // Remove by value drops the first equal string. Since the first element is
                         // being removed, this acts like a dequeue.
                         serGseControlSrcCBName.Remove(srcCBName);
-                        srcLDInst = serGseControlsrcLDInstl.FirstOrDefault();
-                        serGseControlsrcLDInstl.Remove(srcLDInst);
+                        srcLDInst = serGseControlSrcLDInst.FirstOrDefault();
+                        serGseControlSrcLDInst.Remove(srcLDInst);
 
                         if (extRef.Attribute("srcCBName") == null) {
                             if (srcCBName != null) {
@@ -606,13 +606,13 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
 
 
             //Append intaddress with DA position
-            var i3 = 0;
+            var daPosition = 0;
             foreach (var extRef in root.Descendants(ns + "ExtRef")) {
                 var atLeastOne = false;
                 if (extRef.Attribute("intAddr") != null){ 
-                    foreach (var iedName in root.Descendants(ns + "IED")) {
-                        if ((string)iedName.Attribute("name") == (string)extRef.Attribute("iedName")){
-                            foreach (var logicalNode in iedName.Descendants(ns + "LN")) {
+                    foreach (var ied in root.Descendants(ns + "IED")) {
+                        if ((string)ied.Attribute("name") == (string)extRef.Attribute("iedName")){
+                            foreach (var logicalNode in ied.Descendants(ns + "LN")) {
                                 if (logicalNode.Attribute("lnClass") != null) { 
                                     if ((string)logicalNode.Attribute("lnClass") == (string)extRef.Attribute("lnClass")) {
                                         if (logicalNode.Attribute("prefix") == null || (string)logicalNode.Attribute("prefix") == (string)extRef.Attribute("prefix")) {
@@ -707,16 +707,16 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.SclParser
                                                                             // written and only the first matching DA counts.
                                                                             if (foundBDA || (string)DataAttribute.Attribute("name") == (string)extRef.Attribute("daName")) {
                                                                                 atLeastOne = true;
-                                                                                extRef.Attribute("intAddr").Value = (string)extRef.Attribute("intAddr") + "_" + (string)DataAttribute.Attribute("bType") + "_" + i3.ToString("D3");
+                                                                                extRef.Attribute("intAddr").Value = (string)extRef.Attribute("intAddr") + "_" + (string)DataAttribute.Attribute("bType") + "_" + daPosition.ToString("D3");
                                                                                 // Enum, INT32 and FLOAT32 take two offset positions
                                                                                 // and every other bType takes one. For example, a
                                                                                 // FLOAT32 at 000 followed by a BOOLEAN gives
                                                                                 // _FLOAT32_000 and then _BOOLEAN_002.
                                                                                 if ((string)DataAttribute.Attribute("bType") == "Enum" || (string)DataAttribute.Attribute("bType") == "INT32" || (string)DataAttribute.Attribute("bType") == "FLOAT32") {
-                                                                                    i3 += 2;
+                                                                                    daPosition += 2;
                                                                                 }
                                                                                 else {
-                                                                                    i3 += 1;
+                                                                                    daPosition += 1;
                                                                                 }                      
                                                                                 break;
                                                                             }                                                            

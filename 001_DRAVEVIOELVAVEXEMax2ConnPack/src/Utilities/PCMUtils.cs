@@ -209,8 +209,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
         {
              // SingleOrDefault gives null when no worksheet is connected, and throws
              // InvalidOperationException when more than one is.
-             var que = ((IConnectableObject)fb).GetSourceObjects().OfType<IWorksheet>().SingleOrDefault();
-             return que;
+             return ((IConnectableObject)fb).GetSourceObjects().OfType<IWorksheet>().SingleOrDefault();
         }
 
         /// <summary>
@@ -273,7 +272,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
         public static string GetFunctionId(IPCMNavigatorStructureObject functionNso)
         {
             // Returns null when the NSO has no "FunctionID" property.
-            return functionNso.GetDSOProperty<string>("FunctionID");
+            return functionNso.GetDSOProperty<string>(PCMProperty.FunctionId);
         }
 
         #endregion  // CDS HELPERS
@@ -952,7 +951,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
             // The name check runs before the cast, so calling this on any other object type throws
             // InvalidOperationException rather than returning null; a matching name whose object
             // does not implement T still gives null.
-            if (pcmObjectType.Name != "EMax2_IED")
+            if (pcmObjectType.Name != EMax2ConnPack.NAME)
                 throw new InvalidOperationException("Cast extension method called for IPCMObjectType that is not the Example IED IPCMObjectType.");
 
             // 'as' statements don't throw InvalidCastException but instead return null if the cast fails.
@@ -1200,7 +1199,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
         {
             _checkNsoArgument(iedNso);
             var rootNso = iedNso.GetRoot();
-            var propertyValue = rootNso.GetDSOProperty<string>("SclVersion");
+            var propertyValue = rootNso.GetDSOProperty<string>(PCMProperty.SCLVersion);
 
             // The SCL version lives only on the root NSO, so every IED in one project shares one
             // edition. A missing property reads as null and falls to Unknown, as does any value
@@ -1240,7 +1239,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
             // The edition is stored on the tree root, not on the IED itself, so setting it through
             // one IED changes it for every IED under that root.
             var rootNso = iedNso.GetRoot();
-            rootNso.SetDSOProperty("SclVersion", propertyValue);
+            rootNso.SetDSOProperty(PCMProperty.SCLVersion, propertyValue);
         }
 
         #endregion

@@ -363,14 +363,14 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.Utilities
 
         public static T Make<T>(string format, params object[] args) where T : Exception
         {
-            var manager = SafeFormat(format, args);
-            return _makeException<T>(manager);
+            var message = SafeFormat(format, args);
+            return _makeException<T>(message);
         }
 
         public static T Make<T>(Exception innerEx, string format, params object[] args) where T : Exception
         {
-            var manager = SafeFormat(format, args);
-            return _makeException<T>(manager, innerEx);
+            var message = SafeFormat(format, args);
+            return _makeException<T>(message, innerEx);
         }
 
         #endregion

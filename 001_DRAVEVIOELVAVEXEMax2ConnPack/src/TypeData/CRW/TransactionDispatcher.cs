@@ -20,7 +20,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.TypeData.CRW
             _iedNso = iedNso;
         }
 
-        #region ITransactiosDispatcher members
+        #region ITransactionDispatcher members
 
         ConfigurationDataType[] ITransactionDispatcher.BeginReadTransaction(IPCMNavigatorStructureObject iedNso)
         {

@@ -57,8 +57,8 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.TypeData.SCL
             bool exceptionThrown = false;
             string tempSCLFile = "";
             string tempPath = Path.GetTempPath();
-            string ipAddress = PCMUtils.GetDSOProperty<string>(nso, "IP");
-            string technicalKey = PCMUtils.GetDSOProperty<string>(nso, "SCLTechnicalKey");
+            string ipAddress = PCMUtils.GetDSOProperty<string>(nso, PCMProperty.IP);
+            string technicalKey = PCMUtils.GetDSOProperty<string>(nso, PCMProperty.TechnicalKey);
             // Local target is temp folder + technical key + ".iid", e.g. key "K1" gives
             // "<temp>K1.iid".
             tempSCLFile = tempPath + technicalKey + ".iid";
@@ -139,17 +139,16 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.TypeData.SCL
         /// <param name="sclFile"></param>
         void ISCLDispatcher.WriteIEDSCL(IPCMNavigatorStructureObject nso, FileInfo sclFile)
         {
-            string ipAddress = PCMUtils.GetDSOProperty<string>(nso, "IP");
+            string ipAddress = PCMUtils.GetDSOProperty<string>(nso, PCMProperty.IP);
 
             //Path to SCL file on local machine
             string sourceFile = sclFile.ToString();
-            string DestFile = sourceFile;
             //Just put the file that comes in
             try
             {
                 TFTPClient TClient = new TFTPClient(ipAddress, 69);
                 // The remote name is the bare file name; the local source is the full path.
-                TClient.Put(sclFile.Name, DestFile, TFTPClient.Modes.Octet, 30, 512);
+                TClient.Put(sclFile.Name, sourceFile, TFTPClient.Modes.Octet, 30, 512);
             }
             catch (TFTPException ex)
             {

@@ -3,7 +3,7 @@ namespace DRAVEVIO.ELVAVEX.EMax2ConnPack.IEC61850Recognizer
     /// <summary>
     /// The SCL file kinds, ICD, IID and CID.
     /// </summary>
-    public enum Iec8150FileType
+    public enum Iec61850FileType
     {
         ICD,
         IID,

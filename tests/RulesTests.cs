@@ -13,7 +13,7 @@ public class RulesTests
         DRAVEVIO_PLC plc = new DRAVEVIO_PLC();
         plc.LoadInputList(new List<string> { "IED2LD0/GGIO1$Ind1$stVal_BOOLEAN_000", "IED2LD0/GGIO1$Ind2$stVal_BOOLEAN_001",
             "IED2LD0/GGIO1$IntIn1$stVal_INT32_002", "IED2LD0/XCBR1$Pos$stVal_Dbpos_004", "IED2LD0/XCBR1$Pos$q_Quality_005" });
-        plc.LoadOutputList(DRAVEVIO_PLC.outputReferencies);
+        plc.LoadOutputList(DRAVEVIO_PLC.outputReferences);
         return plc;
     }
 

@@ -200,15 +200,15 @@ namespace IEC61850
                             {
                                 foreach (XElement gooseTag in ied.Descendants(ns + "GSEControl"))
                                 {
-                                    foreach (XElement FCDATag in ied.Descendants(ns + "DataSet"))
+                                    foreach (XElement dataSetTag in ied.Descendants(ns + "DataSet"))
                                     {
                                         // Throws if a GSEControl has no datSet attribute, or a
                                         // DataSet has no name attribute.
-                                        if (FCDATag.Attribute("name").Value.ToString() == gooseTag.Attribute("datSet").Value.ToString())
+                                        if (dataSetTag.Attribute("name").Value.ToString() == gooseTag.Attribute("datSet").Value.ToString())
                                         {
-                                            foreach (XElement logInst in FCDATag.Descendants(ns + "FCDA"))
+                                            foreach (XElement fcdaTag in dataSetTag.Descendants(ns + "FCDA"))
                                             {
-                                                if (logInst.Attribute("ldInst").Value.ToString() == LD.Attribute("inst").Value.ToString())
+                                                if (fcdaTag.Attribute("ldInst").Value.ToString() == LD.Attribute("inst").Value.ToString())
                                                 {
                                                     flag = true;
                                                     break;
@@ -242,13 +242,13 @@ namespace IEC61850
                     // it by datSet.
                     foreach (XElement logicalNodeZeroTag in ied.Descendants(ns + "LN0"))
                     {
-                        foreach (XElement FCDATag in logicalNodeZeroTag.Elements(ns + "DataSet").ToList())
+                        foreach (XElement dataSetTag in logicalNodeZeroTag.Elements(ns + "DataSet").ToList())
                         {
                             bool addDataset = false;
                             foreach (XElement gooseTag in logicalNodeZeroTag.Elements(ns + "GSEControl"))
                             {
                                 //determining the dataset to which GOOSE control is linked
-                                if (FCDATag.Attribute("name").Value.ToString() == gooseTag.Attribute("datSet").Value.ToString())
+                                if (dataSetTag.Attribute("name").Value.ToString() == gooseTag.Attribute("datSet").Value.ToString())
                                 {
                                     //if linked, do not remove
                                     addDataset = true;
@@ -257,7 +257,7 @@ namespace IEC61850
                             }
                             if (addDataset == false)
                             {
-                                FCDATag.Remove();
+                                dataSetTag.Remove();
                             }
                         }
 
@@ -274,7 +274,7 @@ namespace IEC61850
                     //determine if LN belongs to protection or not
                     foreach (XElement LN in ied.Descendants(ns + "LN").ToList())
                     {
-                        bool LNNotFound = false;
+                        bool LNFound = false;
                         foreach (XElement LN0 in ied.Descendants(ns + "LN0"))
                         {
                             foreach (XElement DS in LN0.Elements(ns + "DataSet"))
@@ -284,48 +284,48 @@ namespace IEC61850
                                     //if LN consists of logical class, prefix and instance
                                     if (FCDA.Attribute("lnClass").Value.ToString() == LN.Attribute("lnClass").Value.ToString())
                                     {
-                                        string logClassOne = "";
-                                        string logClassTwo = "";
+                                        string fcdaLNName = "";
+                                        string lnName = "";
                                         if (FCDA.Attribute("prefix") != null)
                                         {
-                                            logClassOne += FCDA.Attribute("prefix").Value.ToString();
+                                            fcdaLNName += FCDA.Attribute("prefix").Value.ToString();
                                         }
                                         if (FCDA.Attribute("lnClass") != null)
                                         {
-                                            logClassOne += FCDA.Attribute("lnClass").Value.ToString();
+                                            fcdaLNName += FCDA.Attribute("lnClass").Value.ToString();
                                         }
                                         if (FCDA.Attribute("lnInst") != null)
                                         {
-                                            logClassOne += FCDA.Attribute("lnInst").Value.ToString();
+                                            fcdaLNName += FCDA.Attribute("lnInst").Value.ToString();
                                         }
                                         if (LN.Attribute("prefix") != null)
                                         {
-                                            logClassTwo += LN.Attribute("prefix").Value.ToString();
+                                            lnName += LN.Attribute("prefix").Value.ToString();
                                         }
                                         if (LN.Attribute("lnClass") != null)
                                         {
-                                            logClassTwo += LN.Attribute("lnClass").Value.ToString();
+                                            lnName += LN.Attribute("lnClass").Value.ToString();
                                         }
                                         if (LN.Attribute("inst") != null)
                                         {
-                                            logClassTwo += LN.Attribute("inst").Value.ToString();
+                                            lnName += LN.Attribute("inst").Value.ToString();
                                         }
-                                        if (logClassOne == logClassTwo)
+                                        if (fcdaLNName == lnName)
                                         {
-                                            LNNotFound = true;
+                                            LNFound = true;
                                             break;
                                         }
                                     }
                                 }
-                                if (LNNotFound == true)
+                                if (LNFound == true)
                                     break;
                             }
-                            if (LNNotFound == true)
+                            if (LNFound == true)
                                 break;
                         }
 
                         //If LN does not belong to protection, it will be removed
-                        if (LNNotFound == false)
+                        if (LNFound == false)
                         {
                             LN.Remove();
                         }
@@ -379,11 +379,11 @@ namespace IEC61850
                     int removalDecide = 0;
                     //target node found in part of that LN instance
                     //look in lnode sdo
-                    foreach (XElement LnType in root.Elements(ns + "DataTypeTemplates").Elements(ns + "LNodeType").Elements(ns + "DO"))
+                    foreach (XElement DO in root.Elements(ns + "DataTypeTemplates").Elements(ns + "LNodeType").Elements(ns + "DO"))
                     {
                         // This is the only place removalDecide becomes 2. The values are only
                         // tested against 0, so 1 and 2 have the same effect.
-                        if (DOType.Attribute("id").Value.ToString() == LnType.Attribute("type").Value.ToString())
+                        if (DOType.Attribute("id").Value.ToString() == DO.Attribute("type").Value.ToString())
                         {
                             removalDecide = 2;
                             break;
@@ -394,9 +394,9 @@ namespace IEC61850
                     {
                         //target node found in part of that DO instance
                         //look in dotype do
-                        foreach (XElement DoType in root.Elements(ns + "DataTypeTemplates").Elements(ns + "DOType").Elements(ns + "SDO"))
+                        foreach (XElement SDO in root.Elements(ns + "DataTypeTemplates").Elements(ns + "DOType").Elements(ns + "SDO"))
                         {
-                            if (DOType.Attribute("id").Value.ToString() == DoType.Attribute("type").Value.ToString())
+                            if (DOType.Attribute("id").Value.ToString() == SDO.Attribute("type").Value.ToString())
                             {
                                 removalDecide = 1;
                                 break;
@@ -490,7 +490,7 @@ namespace IEC61850
             // still used as the subscriber when matching IEDName.
             foreach (XElement IED in root.Descendants(ns + "IED"))
             {
-                foreach (XElement elPro in IED.Descendants(ns + "Inputs"))
+                foreach (XElement inputs in IED.Descendants(ns + "Inputs"))
                 {
                     string currentIED = "";
 
@@ -500,7 +500,7 @@ namespace IEC61850
                     IList<string> gseNameList = new List<string>();
                     IList<string> ldNameList = new List<string>();
 
-                    foreach (XElement extRef in elPro.Descendants(ns + "ExtRef"))
+                    foreach (XElement extRef in inputs.Descendants(ns + "ExtRef"))
                     {
                         // The publisher lookup runs again only when the source IED changes or the
                         // queued matches are used up. Consecutive ExtRefs from one IED otherwise

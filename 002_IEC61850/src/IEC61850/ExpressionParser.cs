@@ -83,7 +83,8 @@ namespace IEC61850
                 i++;
             }
             // The buffer length is always 80, so this always runs. The last token is pushed with
-            // all 80 bytes, and its trailing NUL padding is removed later at 166 and 406.
+            // all 80 bytes, and its trailing NUL padding is removed later, in the 'S' case and in
+            // the returned text.
             if (linhachar.Length != 0) // se nao terminou colocar mais este pedacho
             {
                 st.Push(System.Text.Encoding.UTF8.GetString(linhachar, 0, linhachar.Length));
@@ -475,7 +476,7 @@ namespace IEC61850
             }
             // Unused buffer bytes are NULs. They become spaces and are trimmed away before the
             // output text is added.
-            return (String)Encoding.Default.GetString(linhacc4).Replace((char)0, ' ').Trim() + os;
+            return Encoding.Default.GetString(linhacc4).Replace((char)0, ' ').Trim() + os;
         }
 
         // função para detectar operador binario
@@ -486,7 +487,7 @@ namespace IEC61850
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
             str = str.ToUpper();
@@ -527,14 +528,14 @@ namespace IEC61850
         /// matching "O"/"ON"/"A"/"AN" code with a count of 2. OR is tested before NOR and AND
         /// before NAND. It returns the characters consumed, counting leading spaces, or 0.
         /// </summary>
-        public int isOperartorLogic(string fw)
+        public int isOperatorLogic(string fw)
         {
             string str = new string(fw.ToCharArray());
             int c = 0;
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
             str = str.ToUpper();
@@ -575,14 +576,14 @@ namespace IEC61850
         /// is 1 for off, 2 for on and 3 for bad-state, plus 'N' for the "Not" forms. It returns the
         /// characters consumed, counting leading spaces, or 0.
         /// </summary>
-        public int isOperartorQuality(string fw)
+        public int isOperatorQuality(string fw)
         {
             string str = new string(fw.ToCharArray());
             int c = 0;
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
             if (str.Length < 5)
@@ -684,7 +685,7 @@ namespace IEC61850
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
 
@@ -713,7 +714,7 @@ namespace IEC61850
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
 
@@ -733,7 +734,7 @@ namespace IEC61850
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
             if ((str.Length > 9) && ((str.Substring(0, 2).Equals("LK"))))
@@ -762,7 +763,7 @@ namespace IEC61850
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
             fw = fw.Trim();
@@ -771,7 +772,7 @@ namespace IEC61850
             foreach (char c2 in linhachar)
             {
                 if (((isLetter(fw.Substring(i, 1)) == 0) && (isDigit(fw.Substring(i, 1)) == 0) &&
-                        (c2 != (char)' ') && (c2 != (char)'-') && (i > 0)))
+                        (c2 != ' ') && (c2 != '-') && (i > 0)))
                     return i+c;
                 else
                     i++;
@@ -789,10 +790,10 @@ namespace IEC61850
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
-            if (str.Length > 0 && str.ToCharArray()[0] == (char)'(')
+            if (str.Length > 0 && str.ToCharArray()[0] == '(')
                 return 1+c;
             else
                 return 0;
@@ -804,10 +805,10 @@ namespace IEC61850
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
-            if (str.Length > 0 && str.ToCharArray()[0] == (char)')')
+            if (str.Length > 0 && str.ToCharArray()[0] == ')')
                 return 1+c;
             else
                 return 0;
@@ -828,7 +829,7 @@ namespace IEC61850
             char[] charstr = str.ToCharArray();
             for (c = 0; c < charstr.Length; c++)
             {
-                if (charstr[c] != (char)' ') break;
+                if (charstr[c] != ' ') break;
             }
             str = str.Trim();
             char[] charsr;
@@ -839,7 +840,7 @@ namespace IEC61850
             {
                 int i = this.isIdentifier(str.Substring(7, str.Length - 7));
                 s = i;
-                if (i > 0 && charsr[7 + s] == (char)')' && this.plc.outputList.Exists(d => d.fields[0].ToString().Equals(str.Substring(7, s))))
+                if (i > 0 && charsr[7 + s] == ')' && this.plc.outputList.Exists(d => d.fields[0].ToString().Equals(str.Substring(7, s))))
                 {
                     foreach (Descriptor var in this.plc.outputList)
                     {
@@ -856,7 +857,7 @@ namespace IEC61850
             {
                 int j = this.isIdentifier(str.Substring(4, str.Length - 4));
                 s=j;
-                if (j > 0 && charsr[4 + s] == (char)')' && this.plc.outputList.Exists(d => d.fields[0].ToString().Equals(str.Substring(4, s))))
+                if (j > 0 && charsr[4 + s] == ')' && this.plc.outputList.Exists(d => d.fields[0].ToString().Equals(str.Substring(4, s))))
                 {
                     foreach (Descriptor var2 in this.plc.outputList)
                     {
@@ -882,7 +883,7 @@ namespace IEC61850
 
             if ((i = isInputBoolean(fw)) > 0)
             {
-                if ((r = isOperartorLogic(fw.Substring(i, fw.Length - i))) > 0)
+                if ((r = isOperatorLogic(fw.Substring(i, fw.Length - i))) > 0)
                 {
                     i += r;
                     if ((r = isExpr(fw.Substring(i, fw.Length - i))) > 0)
@@ -921,7 +922,7 @@ namespace IEC61850
                     char[] charstr = str.ToCharArray();
                     for (c = 0; c < charstr.Length; c++)
                     {
-                        if (charstr[c] != (char)' ') break;
+                        if (charstr[c] != ' ') break;
                     }
                     str = str.Trim();
                     if (str.Length < 1)
@@ -961,7 +962,7 @@ namespace IEC61850
             {
                 // An integer input is valid only when it is followed by a breaker state and a
                 // second integer input, or by a mask operator and a mask.
-                if ((r = isOperartorQuality(fw.Substring(i, fw.Length - i))) > 0)
+                if ((r = isOperatorQuality(fw.Substring(i, fw.Length - i))) > 0)
                 {
                     i += r;
                     if ((r = isInputInteger(fw.Substring(i, fw.Length - i))) > 0)
@@ -995,7 +996,7 @@ namespace IEC61850
             {
                 return r;
             }
-            else if ((r = this.isOperartorLogic(fw)) > 0)
+            else if ((r = this.isOperatorLogic(fw)) > 0)
             {
                 i += r;
                 if ((r = isExpr(fw.Substring(r, fw.Length - r))) > 0)

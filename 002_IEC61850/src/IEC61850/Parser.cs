@@ -117,7 +117,7 @@ namespace IEC61850
 							rstrOp = rstr.Substring(1,rstr.Length-1);
 						}
 						// 2 maps to on, 1 to off and 3 to bad-state, the same codes
-						// isOperartorQuality emits (C02, C01, C03).
+						// isOperatorQuality emits (C02, C01, C03).
 						iOper = Int32.Parse(rstrOp);
 						str+=("( ");
 						stemp2 = (string)st.Pop();
@@ -445,7 +445,7 @@ namespace IEC61850
 		/// Same contract as isOperatorMask, for the boolean operators. "OR" also matches the start
 		/// of "OR_MASK". isExpr keeps them apart by only trying this after a boolean input.
 		/// </summary>
-		public int isOperartorLogic(string fw)
+		public int isOperatorLogic(string fw)
 		{ 
 		    /* test isOperatorOr */
 		    string str = new string(fw.ToCharArray());
@@ -489,7 +489,7 @@ namespace IEC61850
 		/// Case-sensitive, unlike the other operator tests. The order matters: "CB on" is tested
 		/// before the "Not" forms. Only the "Not" forms push a CN code.
 		/// </summary>
-		public int isOperartorQuality(string fw)		{
+		public int isOperatorQuality(string fw)		{
 		    /* test isOperatorCB On */
 		    string str = new string(fw.ToCharArray());
 		    int ws=0;
@@ -799,7 +799,7 @@ public int isEsa(string fw)
 		    if(fw.Length<=2)return 0;
 		    if((ni=isInputBoolean(fw))>0) 
 		    {
-		           if((no=isOperartorLogic(fw.Substring(ni,fw.Length-ni)))>0)
+		           if((no=isOperatorLogic(fw.Substring(ni,fw.Length-ni)))>0)
 		           {
 		    		ni+=no;
 		    		if((no=isExpr(fw.Substring(ni,fw.Length-ni)))>0) 
@@ -855,7 +855,7 @@ public int isEsa(string fw)
 		    // or with a mask.
 		    if((ni=isInputInteger(fw))>0) 
 		    {
-		           if((no=isOperartorQuality(fw.Substring(ni,fw.Length-ni)))>0)
+		           if((no=isOperatorQuality(fw.Substring(ni,fw.Length-ni)))>0)
 		           {
 		    		ni+=no;
 		    		if((no=isInputInteger(fw.Substring(ni,fw.Length-ni)))>0) 
@@ -879,7 +879,7 @@ public int isEsa(string fw)
 		    {
 	   	  	 return no;	
 		    }
-		    if((no=isOperartorLogic(fw))>0)
+		    if((no=isOperatorLogic(fw))>0)
 		     {  
 		    	ni+=no;
 		    	if((no=isExpr(fw.Substring(no,fw.Length-no)))>0) 

@@ -223,7 +223,7 @@ namespace IEC61850
                     inputs.Add(extRef.Attribute("intAddr").Value);
                 }
                 plc.LoadInputList(inputs);
-                plc.LoadOutputList(DRAVEVIO_PLC.outputReferencies);
+                plc.LoadOutputList(DRAVEVIO_PLC.outputReferences);
             }
 
             // Each PLC Private element is moved out of the XML into the text boxes here. The

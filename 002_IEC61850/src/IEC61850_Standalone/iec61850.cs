@@ -26,7 +26,7 @@ namespace IEC61850_Standalone
         private string[] _args;
 
         private MainMenu m_tool_menu;
-        private MenuItem m_tool_menu_iec61860;
+        private MenuItem m_tool_menu_iec61850;
         private MenuItem m_tool_menu_item_open_file;
         private MenuItem m_tool_menu_item_save_file;
         private MenuItem m_tool_menu_item_write_to_ied;
@@ -351,31 +351,31 @@ namespace IEC61850_Standalone
         private void InitMenuAndToolStrip()
         {
             m_tool_menu = new MainMenu();
-            m_tool_menu_iec61860 = new MenuItem(Resources.ToolName);
-            m_tool_menu_iec61860.MergeType = MenuMerge.Add;
+            m_tool_menu_iec61850 = new MenuItem(Resources.ToolName);
+            m_tool_menu_iec61850.MergeType = MenuMerge.Add;
 
-            m_tool_menu_item_edit = m_tool_menu_iec61860.MenuItems.Add(Resources.MenuEdit, menuEdit_Click);
-            m_tool_menu_item_remove = m_tool_menu_iec61860.MenuItems.Add(Resources.MenuRemove, menuRemove_Click);
+            m_tool_menu_item_edit = m_tool_menu_iec61850.MenuItems.Add(Resources.MenuEdit, menuEdit_Click);
+            m_tool_menu_item_remove = m_tool_menu_iec61850.MenuItems.Add(Resources.MenuRemove, menuRemove_Click);
 
             // A "-" caption makes MenuItem draw a separator line.
-            m_tool_menu_iec61860.MenuItems.Add("-");
+            m_tool_menu_iec61850.MenuItems.Add("-");
 
-            m_tool_menu_item_write_to_ied = m_tool_menu_iec61860.MenuItems.Add(Resources.MenuWrite, menuWriteToIED_Click);
-            m_tool_menu_item_read_from_ied = m_tool_menu_iec61860.MenuItems.Add(Resources.MenuRead, menuReadFromIED_Click);
+            m_tool_menu_item_write_to_ied = m_tool_menu_iec61850.MenuItems.Add(Resources.MenuWrite, menuWriteToIED_Click);
+            m_tool_menu_item_read_from_ied = m_tool_menu_iec61850.MenuItems.Add(Resources.MenuRead, menuReadFromIED_Click);
 
-            m_tool_menu_iec61860.MenuItems.Add("-");
+            m_tool_menu_iec61850.MenuItems.Add("-");
 
-            m_tool_menu_item_open_file = m_tool_menu_iec61860.MenuItems.Add(Resources.MenuOpen, new EventHandler(menuOpen_Click));
-            m_tool_menu_item_save_file = m_tool_menu_iec61860.MenuItems.Add(Resources.MenuSave, new EventHandler(menuSave_Click));
+            m_tool_menu_item_open_file = m_tool_menu_iec61850.MenuItems.Add(Resources.MenuOpen, new EventHandler(menuOpen_Click));
+            m_tool_menu_item_save_file = m_tool_menu_iec61850.MenuItems.Add(Resources.MenuSave, new EventHandler(menuSave_Click));
             
-            m_tool_menu_iec61860.MenuItems.Add("-");
+            m_tool_menu_iec61850.MenuItems.Add("-");
             
-            m_tool_menu_item_advanced_view = m_tool_menu_iec61860.MenuItems.Add(Resources.MenuAdvancedView, new EventHandler(menuAdvancedView_Click));
+            m_tool_menu_item_advanced_view = m_tool_menu_iec61850.MenuItems.Add(Resources.MenuAdvancedView, new EventHandler(menuAdvancedView_Click));
 
             // MergeOrder decides where this menu lands among the host's menus when the tool's menu
             // is merged into the main window.
-            m_tool_menu_iec61860.MergeOrder = 3500;
-            m_tool_menu.MenuItems.Add(m_tool_menu_iec61860);
+            m_tool_menu_iec61850.MergeOrder = 3500;
+            m_tool_menu.MenuItems.Add(m_tool_menu_iec61850);
             this.Menu = m_tool_menu;
 
             m_tool_strip = new ToolStrip();

@@ -64,7 +64,7 @@ namespace IEC61850
         /// the name shown to the user and fields[2] (for example "B40") is the code written into
         /// the instruction.
         /// </summary>
-        public static readonly List<string> outputReferencies = new List<string> {
+        public static readonly List<string> outputReferences = new List<string> {
 "ZS In Remote - S timing_BOOLEAN_B11",
 "ZS In Remote - S2 timing_BOOLEAN_B12",
 "ZS In Remote - G timing_BOOLEAN_B13",
@@ -110,7 +110,7 @@ namespace IEC61850
             // OR_MASK 5, AND_MASK 6. Creating another DRAVEVIO_PLC, or any other operator, moves
             // the counter for every later operator.
             DRAVEVIO_PLC_Operator.nOperators = 0;
-            operators = new List<DRAVEVIO_PLC_Operator>(); ;
+            operators = new List<DRAVEVIO_PLC_Operator>();
             DRAVEVIO_PLC_Operator operator1 = new DRAVEVIO_PLC_AND_Operator("AND", DRAVEVIO_PLC_Types.PLC_BOOLEAN, DRAVEVIO_PLC_Types.PLC_BOOLEAN);
             // AND and OR get eight inputs to match MAX_OPERANDS, the number of comboBox/checkBox
             // pairs the builders scan.
@@ -322,12 +322,12 @@ namespace IEC61850
             {
                 // Find is called with searchAllChildren false, so the controls must be direct
                 // children of the given collection. If one is absent, [0] throws.
-                System.Windows.Forms.Control[] textBoxes = inputControls.Find("comboBox" + (i + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = inputControls.Find("comboBox" + (i + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = inputControls.Find("checkBox" + (i + 1).ToString(), false);
 
                 // Scanning stops at the first empty combo. Operands must therefore fill comboBox1
                 // upward without gaps, and later selections are ignored.
-                if (((ComboBox)textBoxes[0]).SelectedIndex == -1)
+                if (((ComboBox)comboBoxes[0]).SelectedIndex == -1)
                     break;
 
                 emptyOutput = false;
@@ -340,7 +340,7 @@ namespace IEC61850
                 {
                     // Inputs are matched against "fields[0]/fields[1]", the same text
                     // LoadInputList produces, and emitted as "I" followed by fields[3].
-                    if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)textBoxes[0]).Text)
+                    if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)comboBoxes[0]).Text)
                     {
                         found = true;
                         r += "I" + d.fields[3] + cs;
@@ -354,7 +354,7 @@ namespace IEC61850
                 {
                     foreach (Descriptor d in outputList)
                     {
-                        if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                        if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                         {
                             r += d.fields[2] + cs;
                             nInputs++;
@@ -372,11 +372,11 @@ namespace IEC61850
                 r += 'A' + (negateResult ? "N" : "") + nInputs.ToString("D2") + cs;
 
                 // add 2 last 'S' e 'N' just before current input
-                System.Windows.Forms.Control[] textBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = outputControls.Find("checkBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 foreach (Descriptor d in outputList)
                 {
-                    if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                    if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                     {
                         r += "S";
                         if (((CheckBox)checkBoxes[0]).Checked)
@@ -418,11 +418,11 @@ namespace IEC61850
             bool found = false;
             for (int i = 0; i < DRAVEVIO_PLC_Operator.MAX_OPERANDS; i++)
             {
-                System.Windows.Forms.Control[] textBoxes = inputControls.Find("comboBox" + (i + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = inputControls.Find("comboBox" + (i + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = inputControls.Find("checkBox" + (i + 1).ToString(), false);
 
                 // A selected item is a signal. Otherwise the typed text may hold a mask.
-                if (((ComboBox)textBoxes[0]).SelectedIndex != -1)
+                if (((ComboBox)comboBoxes[0]).SelectedIndex != -1)
                 {
                     emptyOutput = false;
                     r += "l";
@@ -432,7 +432,7 @@ namespace IEC61850
                     found = false;
                     foreach (Descriptor d in inputList)
                     {
-                        if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)textBoxes[0]).Text)
+                        if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)comboBoxes[0]).Text)
                         {
                             found = true;
                             r += "I" + d.fields[3] + cs;
@@ -444,7 +444,7 @@ namespace IEC61850
                     {
                         foreach (Descriptor d in outputList)
                         {
-                            if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                            if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                             {
                                 r += d.fields[2] + cs;
                                 nInputs++;
@@ -459,9 +459,9 @@ namespace IEC61850
                     // The mask must be typed as "[" + 8 characters + "]" at positions 0 and 9.
                     // Positions 1 to 8 are copied as "lk" plus those 8 characters. Any text after
                     // position 9 is ignored.
-                    if (((ComboBox)textBoxes[0]).Text.Length >= 10 && ((ComboBox)textBoxes[0]).Text[0] == '[' && ((ComboBox)textBoxes[0]).Text[9] == ']')
+                    if (((ComboBox)comboBoxes[0]).Text.Length >= 10 && ((ComboBox)comboBoxes[0]).Text[0] == '[' && ((ComboBox)comboBoxes[0]).Text[9] == ']')
                     {
-                        r += "lk" + ((ComboBox)textBoxes[0]).Text.Substring(1,8) + ",";
+                        r += "lk" + ((ComboBox)comboBoxes[0]).Text.Substring(1,8) + ",";
                         nInputs++;
                     }
                     // The scan ends at the first unselected combo whether or not it held a mask,
@@ -477,11 +477,11 @@ namespace IEC61850
                 r += "a" + (negateResult ? "N" : "") + nInputs.ToString("D2") + cs;
 
                 // add 2 last 'S' e 'N' just before current input
-                System.Windows.Forms.Control[] textBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = outputControls.Find("checkBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 foreach (Descriptor d in outputList)
                 {
-                    if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                    if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                     {
                         r += "S";
                         if (((CheckBox)checkBoxes[0]).Checked)
@@ -523,10 +523,10 @@ namespace IEC61850
             bool found = false;
             for (int i = 0; i < DRAVEVIO_PLC_Operator.MAX_OPERANDS; i++)
             {
-                System.Windows.Forms.Control[] textBoxes = inputControls.Find("comboBox" + (i + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = inputControls.Find("comboBox" + (i + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = inputControls.Find("checkBox" + (i + 1).ToString(), false);
 
-                if (((ComboBox)textBoxes[0]).SelectedIndex != -1)
+                if (((ComboBox)comboBoxes[0]).SelectedIndex != -1)
                 {
                     emptyOutput = false;
                     r += "l";
@@ -536,7 +536,7 @@ namespace IEC61850
                     found = false;
                     foreach (Descriptor d in inputList)
                     {
-                        if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)textBoxes[0]).Text)
+                        if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)comboBoxes[0]).Text)
                         {
                             found = true;
                             r += "I" + d.fields[3] + cs;
@@ -548,7 +548,7 @@ namespace IEC61850
                     {
                         foreach (Descriptor d in outputList)
                         {
-                            if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                            if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                             {
                                 r += d.fields[2] + cs;
                                 nInputs++;
@@ -559,9 +559,9 @@ namespace IEC61850
                 }
                 else
                 {// non-selected value, we can have a mask!
-                    if (((ComboBox)textBoxes[0]).Text.Length >= 10 && ((ComboBox)textBoxes[0]).Text[0] == '[' && ((ComboBox)textBoxes[0]).Text[9] == ']')
+                    if (((ComboBox)comboBoxes[0]).Text.Length >= 10 && ((ComboBox)comboBoxes[0]).Text[0] == '[' && ((ComboBox)comboBoxes[0]).Text[9] == ']')
                     {
-                        r += "lk" + ((ComboBox)textBoxes[0]).Text.Substring(1, 8) + ",";
+                        r += "lk" + ((ComboBox)comboBoxes[0]).Text.Substring(1, 8) + ",";
                         nInputs++;
                     }
                     break;
@@ -575,11 +575,11 @@ namespace IEC61850
                 r += "o" + (negateResult ? "N" : "") + nInputs.ToString("D2") + cs;
 
                 // add 2 last 'S' e 'N' just before current input
-                System.Windows.Forms.Control[] textBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = outputControls.Find("checkBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 foreach (Descriptor d in outputList)
                 {
-                    if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                    if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                     {
                         r += "S";
                         if (((CheckBox)checkBoxes[0]).Checked)
@@ -621,10 +621,10 @@ namespace IEC61850
             bool found = false;
             for (int i = 0; i < DRAVEVIO_PLC_Operator.MAX_OPERANDS; i++)
             {
-                System.Windows.Forms.Control[] textBoxes = Controls.Find("comboBox" + (i + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = Controls.Find("comboBox" + (i + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = Controls.Find("checkBox" + (i + 1).ToString(), false);
 
-                if (((ComboBox)textBoxes[0]).SelectedIndex == -1)
+                if (((ComboBox)comboBoxes[0]).SelectedIndex == -1)
                     break;
 
                 emptyOutput = false;
@@ -635,7 +635,7 @@ namespace IEC61850
                 found = false;
                 foreach (Descriptor d in inputList)
                 {
-                    if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)textBoxes[0]).Text)
+                    if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)comboBoxes[0]).Text)
                     {
                         found = true;
                         r += "I" + d.fields[3] + cs;
@@ -647,7 +647,7 @@ namespace IEC61850
                 {
                     foreach (Descriptor d in outputList)
                     {
-                        if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                        if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                         {
                             r += d.fields[2] + cs;
                             nInputs++;
@@ -663,11 +663,11 @@ namespace IEC61850
                 r += 'O' + (negateResult ? "N" : "" ) + nInputs.ToString("D2") + cs;
 
                 // add 2 last 'S' e 'N' just before current input
-                System.Windows.Forms.Control[] textBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = outputControls.Find("checkBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 foreach (Descriptor d in outputList)
                 {
-                    if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                    if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                     {
                         r += "S";
                         if (((CheckBox)checkBoxes[0]).Checked)
@@ -718,10 +718,10 @@ namespace IEC61850
             // loop over all inputs
             for (int i = 0; i < maxInputs; i++)
             {
-                System.Windows.Forms.Control[] textBoxes = Controls.Find("comboBox" + (i + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = Controls.Find("comboBox" + (i + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = Controls.Find("checkBox" + (i + 1).ToString(), false);
 
-                if (((ComboBox)textBoxes[0]).SelectedIndex == -1)
+                if (((ComboBox)comboBoxes[0]).SelectedIndex == -1)
                     break;
 
                 // Output is produced only when the last input, the quality, is selected too. The
@@ -736,7 +736,7 @@ namespace IEC61850
                 // position check.
                 foreach (Descriptor d in inputList)
                 {
-                    if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)textBoxes[0]).Text)
+                    if ((d.fields[0] + '/' + d.fields[1]) == ((ComboBox)comboBoxes[0]).Text)
                     {
                         r += "I" + d.fields[3] + cs;
                         nInputs++;
@@ -752,11 +752,11 @@ namespace IEC61850
                 r += 'C' + (negateResult ? "N" : "") + operatorStatus.ToString("D2") + cs;
 
                 // add 2 last 'S' e 'N' just before current input
-                System.Windows.Forms.Control[] textBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
+                System.Windows.Forms.Control[] comboBoxes = outputControls.Find("comboBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 System.Windows.Forms.Control[] checkBoxes = outputControls.Find("checkBox" + (DRAVEVIO_PLC_Operator.MAX_OPERANDS + 1).ToString(), false);
                 foreach (Descriptor d in outputList)
                 {
-                    if (d.fields[0] == ((ComboBox)textBoxes[0]).Text)
+                    if (d.fields[0] == ((ComboBox)comboBoxes[0]).Text)
                     {
                         r += "S";
                         if (((CheckBox)checkBoxes[0]).Checked)

@@ -62,7 +62,7 @@ namespace TFTPClient
 		#region Public API
 		public bool Get(string LocalFile, string RemoteFile, string Host, Modes Mode, int BlockSize, int Timeout)
 		{
-			int recievedLen;
+			int receivedLen;
 			// A DATA packet is a 4-byte header plus up to BlockSize payload bytes; with 512 a full
 			// packet is 516 bytes, and any shorter packet, such as 304, ends the file.
 			int buffer = BlockSize + 4;
@@ -86,7 +86,7 @@ namespace TFTPClient
 			UDPSock.SendTo(sendData, remoteEP);
 
 			//Get first packet
-			recievedLen = UDPSock.ReceiveFrom(recvData, ref localEP);
+			receivedLen = UDPSock.ReceiveFrom(recvData, ref localEP);
 			remoteEP.Port = ((IPEndPoint)localEP).Port; //Get new remote port. Server binds a new port to you for file transfer
 
 			OpCodes op;
@@ -103,9 +103,9 @@ namespace TFTPClient
 					if (recvData[2] * 256 + recvData[3] == (lastBlock + 1) % 65536)
 					{
 						lastBlock = recvData[2] * 256 + recvData[3];
-						bytesReceived = bytesReceived + (recievedLen - 4);
+						bytesReceived = bytesReceived + (receivedLen - 4);
 
-						for (int i = 4; i < recievedLen; i++)
+						for (int i = 4; i < receivedLen; i++)
 							BWriter.Write(recvData[i]);
 					}
 
@@ -115,7 +115,7 @@ namespace TFTPClient
 
 					// The final ACK is sent here because the break skips the send at the bottom of
 					// the loop.
-					if (recievedLen < buffer) //Reciving last piece of file
+					if (receivedLen < buffer) //Receiving last piece of file
 					{
 						UDPSock.SendTo(sendData, remoteEP);
 
@@ -139,7 +139,7 @@ namespace TFTPClient
 				// Sends the ACK built above for DATA or OACK; an ERROR packet leaves the loop
 				// without an answer.
 				UDPSock.SendTo(sendData, remoteEP);
-				recievedLen = UDPSock.ReceiveFrom(recvData, ref localEP);
+				receivedLen = UDPSock.ReceiveFrom(recvData, ref localEP);
 				remoteEP.Port = ((IPEndPoint)localEP).Port; //Get new remote port. Server binds a new port to you for file transfer
 			}
 			while (true);
@@ -177,7 +177,7 @@ namespace TFTPClient
 				UDPSock.SendTo(sendData, remoteEP);
 
 				//Get first packet
-				int recievedLen = UDPSock.ReceiveFrom(recvData, ref localEP);
+				int receivedLen = UDPSock.ReceiveFrom(recvData, ref localEP);
 				remoteEP.Port = ((IPEndPoint)localEP).Port; //Get new remote port. Server binds a new port to you for file transfer
 
 				OpCodes op;
@@ -195,16 +195,16 @@ namespace TFTPClient
 						if (recvData[2] * 256 + recvData[3] == (lastBlock + 1) % 65536)
 						{
 							lastBlock = recvData[2] * 256 + recvData[3];
-							bytesReceived = bytesReceived + (recievedLen - 4);
+							bytesReceived = bytesReceived + (receivedLen - 4);
 							if (progress != null)
 								progress.Report((int)(bytesReceived * 100 / transferSize));
 
-							for (int i = 4; i < recievedLen; i++)
+							for (int i = 4; i < receivedLen; i++)
 								BWriter.Write(recvData[i]);
 						}
 						sendData = _packetBuilder.Ack(recvData[2], recvData[3]);
 
-						if (recievedLen < buffer) //Reciving last piece of file
+						if (receivedLen < buffer) //Receiving last piece of file
 						{
 							await Task.Run(() => UDPSock.SendTo(sendData, remoteEP));
 							break;
@@ -225,7 +225,7 @@ namespace TFTPClient
 					}
 
 					await Task.Run(() => UDPSock.SendTo(sendData, remoteEP));
-					recievedLen = UDPSock.ReceiveFrom(recvData, ref localEP);
+					receivedLen = UDPSock.ReceiveFrom(recvData, ref localEP);
 					remoteEP.Port = ((IPEndPoint)localEP).Port; //Get new remote port. Server binds a new port to you for file transfer
 
 				}
@@ -482,16 +482,16 @@ namespace TFTPClient
 				udpSocket.ReceiveTimeout = timeout * 1000;//in milliseconds
 
 				int ntry = 1;
-				int recievedLen = 0;
+				int receivedLen = 0;
 				// A timeout is caught inside the task and returns length 0, which makes the loop
 				// try again; after two empty tries PutAsync returns false.
-				while (recievedLen == 0 && ntry <= 2)
+				while (receivedLen == 0 && ntry <= 2)
 				{
 					Console.WriteLine($"Connecting to {remoteAddress}...[try {ntry}]");
 					await Task.Run(() => udpSocket.SendTo(sendData, remoteEP));
 					// The blocking receive runs on a pool thread so the caller's thread is not
 					// held for up to the timeout.
-					recievedLen = await Task.Run(() =>
+					receivedLen = await Task.Run(() =>
 					{
 						int l = 0;
 						try
@@ -506,7 +506,7 @@ namespace TFTPClient
 					});
 					ntry++;
 				}
-				if (recievedLen == 0)
+				if (receivedLen == 0)
 					return false;
 
 				Console.WriteLine($"Connection to {remoteAddress} established, now transferring data...");
